@@ -45,7 +45,7 @@ public sealed class GeckoAI : LizardAI
         // an area is added to the tracker here.
         foreach (AbstractWorldEntity worldEntity in creature.Room.entities)
         {
-            if (worldEntity is AbstractPhysicalObject abstractObject && abstractObject.type == AbstractObjectType.RockFruit)
+            if (worldEntity is AbstractPhysicalObject abstractObject && abstractObject.type == Items.AbstractObjectType.RockFruit)
             {
                 FoodItemTracker.AddItem(AIExtensions.CreateTrackerRepresentationForItem(this, abstractObject));
             }
@@ -171,7 +171,7 @@ public sealed class GeckoAI : LizardAI
     /// health.
     /// </summary>
     public bool DoIWantToBiteThisItem(FoodItemRepresentation item)
-        => (Random.value < 0.1f && Random.value > lizard.LizardState.health) || item.RepresentedItem?.type == AbstractObjectType.RockFruit;
+        => (Random.value < 0.1f && Random.value > lizard.LizardState.health) || item.RepresentedItem?.type == Items.AbstractObjectType.RockFruit;
 
     public void AggressiveBehaviorWithItem(FoodItemRepresentation target, float tongueChance)
     {

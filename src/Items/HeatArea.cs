@@ -121,3 +121,31 @@ public sealed class HeatArea : UpdatableAndDeletable, IDrawable
 
     #endregion IDrawable
 }
+
+internal static class HeatAreaExtensions
+{
+    /// <summary>
+    /// True when any of the creature's body chunks lies in the rect of a heat area in its room.
+    /// </summary>
+    internal static bool InsideHeatAreas(this Creature creature)
+    {
+        if (creature.room is not Room room)
+        {
+            return false;
+        }
+        foreach (UpdatableAndDeletable obj in room.updateList)
+        {
+            if (obj is HeatArea area)
+            {
+                foreach (BodyChunk chunk in creature.bodyChunks)
+                {
+                    if (chunk.pos.InsideRect(area._rect))
+                    {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+}

@@ -13,11 +13,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using UnityEngine;
-using Door = ShroudedAssembly.Items.FloatRect.Door;
-using Horizontal = ShroudedAssembly.Items.FloatRect.Horizontal;
-using ShroudedAssembly.Shared;
 using System.Reflection;
-using ShroudedAssembly.VisualEffects;
 using Random = UnityEngine.Random;
 
 namespace ShroudedAssembly.Items;

@@ -10,7 +10,7 @@ namespace ShroudedAssembly.Items;
 /// </summary>
 internal sealed class PureCrystalFisob : ConsumableFisob
 {
-    internal PureCrystalFisob() : base(MapleEnums.AbstractObjectType.PureCrystal)
+    internal PureCrystalFisob() : base(AbstractObjectType.PureCrystal)
     {
         Icon = new SimpleIcon("Symbol_PureCrystal", new Color(0f, 1f, 0.47058824f));
         RegisterUnlock(SandboxUnlockID.PureCrystal);
