@@ -1,4 +1,3 @@
-using System.Linq;
 using ShroudedAssembly.Creatures;
 using Xunit;
 using Items = ShroudedAssembly.Items;
@@ -10,9 +9,8 @@ public class PluginTests
     [Fact]
     public void EnableRegistersTheThreeCreaturesAndThreeItems()
     {
-        Host.Enable();
+        TestGame.Start();
 
-        StaticWorld.InitStaticWorld();
         Assert.Equal("Gecko", StaticWorld.GetCreatureTemplate(CreatureTemplateType.Gecko).name);
         Assert.Equal("Maraca Spider", StaticWorld.GetCreatureTemplate(CreatureTemplateType.MaracaSpider).name);
         Assert.Equal("BabyCroaker", StaticWorld.GetCreatureTemplate(CreatureTemplateType.BabyCroaker).name);

@@ -204,7 +204,10 @@ public class SaveState
     private static AbstractPhysicalObject orig_AbstractPhysicalObjectFromString(World world, string objString)
     {
         string[] a = System.Text.RegularExpressions.Regex.Split(objString, "<oA>");
-        return new AbstractPhysicalObject(world, new AbstractPhysicalObject.AbstractObjectType(a[1]), null, WorldCoordinate.FromString(a[2]), EntityID.FromString(a[0]));
+        AbstractPhysicalObject.AbstractObjectType type = new AbstractPhysicalObject.AbstractObjectType(a[1]);
+        if (AbstractConsumable.IsTypeConsumable(type))
+            return new AbstractConsumable(world, type, null, WorldCoordinate.FromString(a[2]), EntityID.FromString(a[0]), int.Parse(a[3]), int.Parse(a[4]), null);
+        return new AbstractPhysicalObject(world, type, null, WorldCoordinate.FromString(a[2]), EntityID.FromString(a[0]));
     }
 }
 

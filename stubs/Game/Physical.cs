@@ -67,23 +67,29 @@ public class BodyChunk
         vel *= submersion > 0 ? owner.waterFriction : owner.airFriction;
         Room room = owner.room;
         Vector2 next = pos + vel;
+        IntVector2 lastContact = ContactPoint;
         ContactPoint = new IntVector2(0, 0);
-        if (room != null && room.GetTile(new Vector2(pos.x, next.y - rad)).Solid && vel.y < 0f)
+        // Vertical then horizontal: a chunk that would enter a solid tile stops at its face and bounces.
+        if (room != null && vel.y != 0f && room.GetTile(new Vector2(pos.x, next.y + Mathf.Sign(vel.y) * rad)).Solid)
         {
-            float speed = -vel.y;
-            ContactPoint.y = -1;
-            next.y = room.MiddleOfTile(new Vector2(pos.x, next.y - rad)).y + 10f + rad;
-            vel.y = speed * owner.bounce;
+            int dir = vel.y < 0f ? -1 : 1;
+            float tileY = Mathf.Floor((next.y + dir * rad) / 20f) * 20f;
+            next.y = dir < 0 ? tileY + 20f + rad : tileY - rad;
+            ContactPoint.y = dir;
+            float speed = Mathf.Abs(vel.y);
+            vel.y = -vel.y * owner.bounce;
             vel.x *= owner.surfaceFriction;
-            owner.TerrainImpact(index, new IntVector2(0, -1), speed, true);
+            owner.TerrainImpact(index, new IntVector2(0, dir), speed, lastContact.y != dir);
         }
-        if (room != null && room.GetTile(new Vector2(next.x + Mathf.Sign(vel.x) * rad, next.y)).Solid)
+        if (room != null && vel.x != 0f && room.GetTile(new Vector2(next.x + Mathf.Sign(vel.x) * rad, next.y)).Solid)
         {
+            int dir = vel.x < 0f ? -1 : 1;
+            float tileX = Mathf.Floor((next.x + dir * rad) / 20f) * 20f;
+            next.x = dir < 0 ? tileX + 20f + rad : tileX - rad;
+            ContactPoint.x = dir;
             float speed = Mathf.Abs(vel.x);
-            ContactPoint.x = (int)Mathf.Sign(vel.x);
-            next.x = pos.x;
             vel.x = -vel.x * owner.bounce;
-            owner.TerrainImpact(index, new IntVector2(ContactPoint.x, 0), speed, true);
+            owner.TerrainImpact(index, new IntVector2(dir, 0), speed, lastContact.x != dir);
         }
         pos = next;
     }
