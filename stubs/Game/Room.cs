@@ -25,6 +25,7 @@ public class Room
     public List<PhysicalObject>[] physicalObjects = { new List<PhysicalObject>(), new List<PhysicalObject>(), new List<PhysicalObject>() };
     public List<IDrawable> drawableObjects = new List<IDrawable>();
     public float waterLevel = -1f;
+    public bool shortCutsReady;
 
     public Room(RainWorldGame game, World world, AbstractRoom abstractRoom, int width = 48, int height = 35)
     {
@@ -69,7 +70,7 @@ public class Room
         updateList.Add(obj);
         if (obj is PhysicalObject p) physicalObjects[p.collisionLayer].Add(p);
         if (obj is IDrawable d) drawableObjects.Add(d);
-        if (obj is INotifyWhenRoomIsReady n) n.ShortcutsReady();
+        if (obj is INotifyWhenRoomIsReady n && shortCutsReady) n.ShortcutsReady();
         for (int i = 0; i < game?.cameras.Length; i++) if (game.cameras[i].room == this && obj is IDrawable dr) game.cameras[i].NewObjectInRoom(dr);
     }
 
@@ -104,6 +105,8 @@ public class Room
         for (int i = 0; i < abstractRoom.creatures.Count; i++)
             if (abstractRoom.creatures[i].realizedCreature == null) abstractRoom.creatures[i].RealizeInRoom();
         abstractRoom.firstTimeRealized = false;
+        shortCutsReady = true;
+        for (int i = 0; i < updateList.Count; i++) if (updateList[i] is INotifyWhenRoomIsReady n) n.ShortcutsReady();
     }
 
     public void SpawnMultiplayerItem(PlacedObject placedObj) => HookEndpoint<On.Room.orig_SpawnMultiplayerItem>.Chain(this, placedObj);
