@@ -66,8 +66,8 @@ public class SpawnAndFogGulchTests
 
         Assert.InRange(held.Length, 430, 570);
         Assert.All(held, o => Assert.IsType<AbstractConsumable>(o));
-        Assert.InRange(held.Count(o => o.type == ShroudedAssembly.Items.AbstractObjectType.RockFruit) / (float)held.Length, 0.53f, 0.67f);
-        Assert.Equal(held.Length, held.Count(o => o.type == ShroudedAssembly.Items.AbstractObjectType.RockFruit || o.type == ShroudedAssembly.Items.AbstractObjectType.PureCrystal));
+        Assert.InRange(held.Count(o => o.type == AbstractObjectType.RockFruit) / (float)held.Length, 0.53f, 0.67f);
+        Assert.Equal(held.Length, held.Count(o => o.type == AbstractObjectType.RockFruit || o.type == AbstractObjectType.PureCrystal));
 
         Room shelter = TestGame.Room("FO_S01");
         shelter.abstractRoom.shelter = true;
@@ -85,8 +85,8 @@ public class SpawnAndFogGulchTests
         IUseItemTracker ai = new DropBugAI(bug, room.world);
         AbstractPhysicalObject Item(AbstractPhysicalObject.AbstractObjectType t) => new AbstractPhysicalObject(room.world, t, null, bug.pos, room.game.GetNewID());
 
-        Assert.True(ai.TrackItem(Item(ShroudedAssembly.Items.AbstractObjectType.RockFruit)));
-        Assert.True(ai.TrackItem(Item(ShroudedAssembly.Items.AbstractObjectType.PureCrystal)));
+        Assert.True(ai.TrackItem(Item(AbstractObjectType.RockFruit)));
+        Assert.True(ai.TrackItem(Item(AbstractObjectType.PureCrystal)));
         Assert.True(ai.TrackItem(Item(AbstractPhysicalObject.AbstractObjectType.Spear)));
         Assert.False(ai.TrackItem(Item(AbstractPhysicalObject.AbstractObjectType.Rock)));
     }
