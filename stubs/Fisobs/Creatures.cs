@@ -87,9 +87,9 @@ namespace Fisobs.Creatures
             };
             On.AbstractCreature.InitiateAI += (orig, self) =>
             {
-                orig(self);
                 if (self.abstractAI != null && self.abstractAI.RealAI == null && self.realizedObject != null && Of(self.creatureTemplate.type) is Critob c)
                     self.abstractAI.RealAI = c.CreateRealizedAI(self);
+                else orig(self);
             };
             On.CreatureSymbol.ColorOfCreature += (orig, data) => Of(data.critType) is Critob c ? c.Icon.SpriteColor(data.intData) : orig(data);
             On.RainWorld.OnModsInit += (orig, self) =>

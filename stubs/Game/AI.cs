@@ -208,8 +208,9 @@ public class FriendTracker : AIModule
     public FriendTracker(ArtificialIntelligence AI) : base(AI) { }
 
     public void ItemOffered(Tracker.CreatureRepresentation subjectRep, PhysicalObject involvedItem) => MonoMod.RuntimeDetour.HookEndpoint<On.FriendTracker.orig_ItemOffered>.Chain(this, subjectRep, involvedItem);
+    /// <summary>Only a creature (food) offered is taken as a gift.</summary>
     private void orig_ItemOffered(Tracker.CreatureRepresentation subjectRep, PhysicalObject involvedItem)
     {
-        giftOfferedToMe = involvedItem.room?.socialEventRecognizer.ItemOwnership(involvedItem);
+        if (involvedItem is Creature) giftOfferedToMe = involvedItem.room?.socialEventRecognizer.ItemOwnership(involvedItem);
     }
 }

@@ -92,15 +92,15 @@ public class LizardAI : ArtificialIntelligence, IUseARelationshipTracker
     private CreatureTemplate.Relationship orig_IUseARelationshipTracker_UpdateDynamicRelationship(RelationshipTracker.DynamicRelationship dRelation) =>
         creature.creatureTemplate.CreatureRelationship(dRelation.trackerRep.representedCreature.creatureTemplate);
 
-    /// <summary>A gift from a creature that is not hated is accepted: the giver is liked more and is no longer prey.</summary>
+    /// <summary>A creature given by one that is not hated is accepted: the giver is liked more and known.</summary>
     public void GiftRecieved(SocialEventRecognizer.OwnedItemOnGround giftOfferedToMe) => HookEndpoint<On.LizardAI.orig_GiftRecieved>.Chain(this, giftOfferedToMe);
     private void orig_GiftRecieved(SocialEventRecognizer.OwnedItemOnGround giftOfferedToMe)
     {
         bool accepted = false;
         SocialMemory.Relationship relationship = creature.state.socialMemory.GetOrInitiateRelationship(giftOfferedToMe.owner.abstractCreature.ID);
-        if (relationship.like > -0.9f)
+        if (relationship.like > -0.9f && giftOfferedToMe.item is Creature)
         {
-            accepted = giftOfferedToMe.item is Creature;
+            accepted = true;
         }
         if (accepted)
         {
