@@ -75,6 +75,14 @@ public sealed partial class RealizedRockFruit
 			{
 				_releaseCounter = 0;
 				_fruit.firstChunk.vel *= 0.9f;
+				// The rope holds the fruit at most its length from the stem and takes away its
+				// outward speed.
+				if (!_fruit.firstChunk.pos.DistLess(_stuckPos, _ropeLength))
+				{
+					Vector2 dir = Custom.DirVec(_stuckPos, _fruit.firstChunk.pos);
+					_fruit.firstChunk.pos = _stuckPos + dir * _ropeLength;
+					_fruit.firstChunk.vel -= dir * Mathf.Max(0f, Vector2.Dot(_fruit.firstChunk.vel, dir));
+				}
 			}
 			if (_releaseCounter > K_RELEASE_TICKS || _fruit.slatedForDeletetion || _fruit.room != room)
 			{

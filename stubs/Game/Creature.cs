@@ -196,7 +196,7 @@ public class Weapon : PhysicalObject, IDrawable
         if (mode != Mode.Thrown || room == null) return;
         tailPos = firstChunk.pos;
         Vector2 end = firstChunk.pos + firstChunk.vel;
-        SharedPhysics.CollisionResult r = SharedPhysics.TraceProjectileAgainstBodyChunks(null, room, firstChunk.pos, ref end, firstChunk.rad, 1, thrownBy, false);
+        SharedPhysics.CollisionResult r = SharedPhysics.TraceProjectileAgainstBodyChunks(this, room, firstChunk.pos, ref end, firstChunk.rad, 1, thrownBy, false);
         if (r.hitSomething) { HitSomething(r, eu); return; }
         if (room.GetTile(end).Solid) { HitWall(); ChangeMode(Mode.Free); }
     }
