@@ -44,7 +44,7 @@ public static class GameHost
         return rainWorld;
     }
 
-    /// <summary>A story game with one room: solid walls round it and a two-tile floor.</summary>
+    /// <summary>A story game with one room: solid walls round it and a two-tile floor; <paramref name="beforeLoad"/> fills its settings.</summary>
     public static Room BuildRoom(RainWorld rainWorld, string name, int width = 48, int height = 30, Action<Room> beforeLoad = null)
     {
         RainWorldGame game = new RainWorldGame(rainWorld.processManager);
