@@ -45,7 +45,7 @@ public static class GameHost
     }
 
     /// <summary>A story game with one room: solid walls round it and a two-tile floor.</summary>
-    public static Room BuildRoom(RainWorld rainWorld, string name, int width = 48, int height = 30)
+    public static Room BuildRoom(RainWorld rainWorld, string name, int width = 48, int height = 30, Action<Room> beforeLoad = null)
     {
         RainWorldGame game = new RainWorldGame(rainWorld.processManager);
         game.world = new World(game, false);
@@ -58,6 +58,7 @@ public static class GameHost
             for (int y = 0; y < height; y++)
                 room.Tiles[x, y].Solid = y < 2 || y == height - 1 || x == 0 || x == width - 1;
         game.cameras[0].MoveCamera(room);
+        beforeLoad?.Invoke(room);
         room.Loaded();
         return room;
     }

@@ -31,7 +31,7 @@ public static class TestGame
         return s_rainWorld = GameHost.StartGame(Mod);
     }
 
-    public static Room Room(string name = "SU_A01") => GameHost.BuildRoom(Start(), name);
+    public static Room Room(string name = "SU_A01", Action<Room> beforeLoad = null) => GameHost.BuildRoom(Start(), name, beforeLoad: beforeLoad);
 
     public static T Spawn<T>(Room room, CreatureTemplate.Type type, int x, int y = 3) where T : Creature =>
         (T)GameHost.SpawnCreature(room, type, new IntVector2(x, y)).realizedCreature;

@@ -206,7 +206,7 @@ public class SaveState
         string[] a = System.Text.RegularExpressions.Regex.Split(objString, "<oA>");
         AbstractPhysicalObject.AbstractObjectType type = new AbstractPhysicalObject.AbstractObjectType(a[1]);
         if (AbstractConsumable.IsTypeConsumable(type))
-            return new AbstractConsumable(world, type, null, WorldCoordinate.FromString(a[2]), EntityID.FromString(a[0]), int.Parse(a[3]), int.Parse(a[4]), null);
+            return new AbstractConsumable(world, type, null, WorldCoordinate.FromString(a[2]), EntityID.FromString(a[0]), a.Length > 4 ? int.Parse(a[3]) : -1, a.Length > 4 ? int.Parse(a[4]) : -1, null);
         return new AbstractPhysicalObject(world, type, null, WorldCoordinate.FromString(a[2]), EntityID.FromString(a[0]));
     }
 }

@@ -53,7 +53,7 @@ public class Player : Creature
     }
 
     public bool CanBeSwallowed(PhysicalObject testObj) => HookEndpoint<On.Player.orig_CanBeSwallowed>.Chain(this, testObj);
-    private bool orig_CanBeSwallowed(PhysicalObject testObj) => !(testObj is Creature) && Grabability(testObj) == ObjectGrabability.OneHand;
+    private bool orig_CanBeSwallowed(PhysicalObject testObj) => testObj is DataPearl || !(testObj is Creature) && Grabability(testObj) == ObjectGrabability.OneHand;
 
     public ObjectGrabability Grabability(PhysicalObject obj) => HookEndpoint<On.Player.orig_Grabability>.Chain(this, obj);
     private ObjectGrabability orig_Grabability(PhysicalObject obj) => obj is Weapon || obj is DataPearl ? ObjectGrabability.OneHand : obj is Creature ? ObjectGrabability.Drag : ObjectGrabability.CantGrab;
@@ -160,11 +160,12 @@ public class ScavengerAbstractAI : AbstractCreatureAI
 {
     public ScavengerAbstractAI(World world, AbstractCreature parent) : base(world, parent) { }
 
+    /// <summary>Trades the carried pearls away in the den; the rest of the gear stays.</summary>
     public void ReGearInDen() => HookEndpoint<On.ScavengerAbstractAI.orig_ReGearInDen>.Chain(this);
     private void orig_ReGearInDen()
     {
         for (int i = parent.stuckObjects.Count - 1; i >= 0; i--)
-            if (parent.stuckObjects[i] is AbstractPhysicalObject.CreatureGripStick s && s.A == parent && s.B.type != AbstractPhysicalObject.AbstractObjectType.Spear) DropAndDestroy(s);
+            if (parent.stuckObjects[i] is AbstractPhysicalObject.CreatureGripStick s && s.A == parent && s.B.type == AbstractPhysicalObject.AbstractObjectType.DataPearl) DropAndDestroy(s);
     }
 }
 
