@@ -185,7 +185,7 @@ public static class StaticWorld
             if (creatureTemplates[i] != null) continue;
             CreatureTemplate.Type t = new CreatureTemplate.Type(names[i]);
             if (typeof(CreatureTemplate.Type).GetField(t.value) != null)
-                creatureTemplates[i] = new CreatureTemplate(t, ground, null, null, ignore) { AI = t.value != "Slugcat", grasps = t.value == "Slugcat" ? 2 : 1 };
+                creatureTemplates[i] = new CreatureTemplate(t, null, null, null, ignore) { AI = t.value != "Slugcat", grasps = t.value == "Slugcat" ? 2 : 1 };
         }
         CreatureTemplate spitter = creatureTemplates[CreatureTemplate.Type.SpitterSpider.Index];
         spitter.bodySize = 1.4f; spitter.meatPoints = 5; spitter.dangerousToPlayer = 0.6f;

@@ -76,7 +76,7 @@ public class Room
     public void RemoveObject(UpdatableAndDeletable obj)
     {
         updateList.Remove(obj);
-        if (obj is PhysicalObject p) for (int i = 0; i < physicalObjects.Length; i++) physicalObjects[i].Remove(p);
+        if (obj is PhysicalObject p) { for (int i = 0; i < physicalObjects.Length; i++) physicalObjects[i].Remove(p); drawableObjects.Remove(p.graphicsModule); }
         if (obj is IDrawable d) drawableObjects.Remove(d);
     }
 
