@@ -97,8 +97,9 @@ public static class GameHost
         int x = 4;
         foreach (string t in CreatureTemplate.Type.values.entries.Except(creaturesBefore).ToList())
             SpawnCreature(room, new CreatureTemplate.Type(t), new IntVector2(x += 5, 3));
-        foreach (string t in AbstractPhysicalObject.AbstractObjectType.values.entries.Except(itemsBefore).ToList())
-            SpawnItem(room, new AbstractPhysicalObject.AbstractObjectType(t), new IntVector2(x += 3, 3));
+        // A mod type registers when the plug-in first touches it, so realizing items can register more.
+        for (List<string> fresh; (fresh = AbstractPhysicalObject.AbstractObjectType.values.entries.Except(itemsBefore).ToList()).Count > 0; itemsBefore.AddRange(fresh))
+            foreach (string t in fresh) SpawnItem(room, new AbstractPhysicalObject.AbstractObjectType(t), new IntVector2(x += 3, 3));
 
         for (int frame = 0; frame < 300; frame++) room.game.Update();
 
