@@ -226,7 +226,6 @@ public class Weapon : PhysicalObject, IDrawable
     public virtual void ApplyPalette(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, RoomPalette palette) { }
     public virtual void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
     {
-        newContatiner ??= rCam.ReturnFContainer("Items");
-        for (int i = 0; i < sLeaser.sprites.Length; i++) { sLeaser.sprites[i].RemoveFromContainer(); newContatiner.AddChild(sLeaser.sprites[i]); }
+        sLeaser.AddSpritesToContainer(newContatiner ?? rCam.ReturnFContainer("Items"));
     }
 }

@@ -25,6 +25,12 @@ public class RoomCamera
             obj.ApplyPalette(this, rCam, rCam.currentPalette);
         }
 
+        /// <summary>Moves every sprite into the container.</summary>
+        public void AddSpritesToContainer(FContainer container)
+        {
+            for (int i = 0; i < sprites.Length; i++) if (sprites[i] != null) { sprites[i].RemoveFromContainer(); container.AddChild(sprites[i]); }
+        }
+
         public void CleanSpritesAndRemove()
         {
             deleteMeNextFrame = true;
@@ -66,11 +72,6 @@ public class RoomCamera
     public void Update()
     {
         if (room == null) return;
-        for (int i = 0; i < room.drawableObjects.Count; i++)
-        {
-            IDrawable d = room.drawableObjects[i];
-            if (!spriteLeasers.Exists(s => s.drawableObject == d)) NewObjectInRoom(d);
-        }
         for (int i = spriteLeasers.Count - 1; i >= 0; i--)
         {
             SpriteLeaser s = spriteLeasers[i];
@@ -102,8 +103,7 @@ public abstract class GraphicsModule : IDrawable
     public virtual void ApplyPalette(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, RoomPalette palette) { }
     public virtual void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
     {
-        newContatiner ??= rCam.ReturnFContainer("Midground");
-        for (int i = 0; i < sLeaser.sprites.Length; i++) { sLeaser.sprites[i]?.RemoveFromContainer(); if (sLeaser.sprites[i] != null) newContatiner.AddChild(sLeaser.sprites[i]); }
+        sLeaser.AddSpritesToContainer(newContatiner ?? rCam.ReturnFContainer("Midground"));
     }
 }
 
@@ -192,8 +192,7 @@ public abstract class CosmeticSprite : UpdatableAndDeletable, IDrawable
     public virtual void ApplyPalette(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, RoomPalette palette) { }
     public virtual void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
     {
-        newContatiner ??= rCam.ReturnFContainer("Foreground");
-        for (int i = 0; i < sLeaser.sprites.Length; i++) { sLeaser.sprites[i].RemoveFromContainer(); newContatiner.AddChild(sLeaser.sprites[i]); }
+        sLeaser.AddSpritesToContainer(newContatiner ?? rCam.ReturnFContainer("Foreground"));
     }
 }
 

@@ -79,8 +79,7 @@ public class DataPearl : PhysicalObject, IDrawable
 
     public virtual void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
     {
-        newContatiner ??= rCam.ReturnFContainer("Items");
-        for (int i = 0; i < sLeaser.sprites.Length; i++) { sLeaser.sprites[i].RemoveFromContainer(); newContatiner.AddChild(sLeaser.sprites[i]); }
+        sLeaser.AddSpritesToContainer(newContatiner ?? rCam.ReturnFContainer("Items"));
     }
 }
 

@@ -158,7 +158,7 @@ public abstract class PhysicalObject : UpdatableAndDeletable
 
     public override void Update(bool eu)
     {
-        if (graphicsModule == null && room?.game != null) { InitiateGraphicsModule(); if (graphicsModule != null) room.drawableObjects.Add(graphicsModule); }
+        if (graphicsModule == null && room?.game != null) { InitiateGraphicsModule(); if (graphicsModule != null) room.AddDrawable(graphicsModule); }
         graphicsModule?.Update();
     }
 

@@ -69,9 +69,15 @@ public class Room
         obj.room = this;
         updateList.Add(obj);
         if (obj is PhysicalObject p) physicalObjects[p.collisionLayer].Add(p);
-        if (obj is IDrawable d) drawableObjects.Add(d);
+        if (obj is IDrawable d) AddDrawable(d);
         if (obj is INotifyWhenRoomIsReady n && shortCutsReady) n.ShortcutsReady();
-        for (int i = 0; i < game?.cameras.Length; i++) if (game.cameras[i].room == this && obj is IDrawable dr) game.cameras[i].NewObjectInRoom(dr);
+    }
+
+    /// <summary>Something to draw in this room: the cameras looking at it start drawing it.</summary>
+    public void AddDrawable(IDrawable d)
+    {
+        drawableObjects.Add(d);
+        for (int i = 0; i < game?.cameras.Length; i++) if (game.cameras[i].room == this) game.cameras[i].NewObjectInRoom(d);
     }
 
     public void RemoveObject(UpdatableAndDeletable obj)
