@@ -15,12 +15,9 @@ public class Hook : IDisposable
 
     Hook(MethodBase from, HookEntry e)
     {
-        Source = from;
         slot = HookSlot.Get(HookSlot.BodyOf(from));
         slot.Add(entry = e);
     }
-
-    public MethodBase Source { get; }
 
     public void Dispose() => slot.Remove(entry);
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using Mono.Collections.Generic;
@@ -40,8 +39,6 @@ public class ILContext
             i.Operand = i.Operand switch { Instruction t => L(t), Instruction[] ts => ts.Select(L).ToArray(), var o => o };
     }
 
-    public ILProcessor IL => Body.GetILProcessor();
-
     public ILLabel DefineLabel(Instruction target = null)
     {
         var l = new ILLabel { Target = target };
@@ -50,8 +47,6 @@ public class ILContext
     }
 
     public TypeReference Import(Type t) => Remember(Module.ImportReference(t), t);
-    public MethodReference Import(MethodBase m) => Remember(Module.ImportReference(m), m);
-    public FieldReference Import(FieldInfo f) => Remember(Module.ImportReference(f), f);
 
     internal R Remember<R>(R r, object member) where R : MemberReference
     {

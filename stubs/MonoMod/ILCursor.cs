@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using Mono.Collections.Generic;
@@ -20,15 +19,7 @@ public class ILCursor
 
     Collection<Instruction> Instrs => Context.Instrs;
 
-    public int Index
-    {
-        get => index;
-        set { index = value < 0 ? Instrs.Count + 1 + value : value; retarget = true; lastMatch = null; }
-    }
-
-    public Instruction Next { get => index < Instrs.Count ? Instrs[index] : null; set => Goto(value); }
-    public Instruction Prev => index > 0 ? Instrs[index - 1] : null;
-    public Instruction Previous => Prev;
+    public Instruction Next => index < Instrs.Count ? Instrs[index] : null;
 
     public ILCursor Goto(Instruction i, MoveType moveType = MoveType.Before, bool setTarget = false)
     {
@@ -56,28 +47,6 @@ public class ILCursor
         return false;
     }
 
-    public ILCursor GotoNext(params Func<Instruction, bool>[] predicates) => GotoNext(MoveType.Before, predicates);
-
-    public ILCursor GotoNext(MoveType moveType, params Func<Instruction, bool>[] predicates) =>
-        TryGotoNext(moveType, predicates) ? this : throw new KeyNotFoundException("No match for the IL pattern in " + Context);
-
-    public ILCursor MarkLabel(ILLabel label)
-    {
-        label.Target = Next;
-        if (!Context.Labels.Contains(label)) Context.Labels.Add(label);
-        return this;
-    }
-
-    public ILLabel MarkLabel() => Context.DefineLabel(Next);
-
-    public ILCursor Remove()
-    {
-        var gone = Next;
-        Move(gone, gone.Next);
-        Instrs.RemoveAt(index);
-        return this;
-    }
-
     void Move(Instruction from, Instruction to)
     {
         foreach (var l in Context.Labels) if (l.Target == from) l.Target = to;
@@ -98,17 +67,7 @@ public class ILCursor
     public ILCursor Emit(OpCode op) => Insert(op, null);
     public ILCursor Emit(OpCode op, int v) =>
         Insert(op, op.OperandType is OperandType.InlineVar or OperandType.ShortInlineVar ? Context.Body.Variables[v] : v);
-    public ILCursor Emit(OpCode op, long v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, float v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, double v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, string v) => Insert(op, v);
     public ILCursor Emit(OpCode op, VariableDefinition v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, ParameterDefinition v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, Instruction v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, MemberReference v) => Insert(op, v);
-    public ILCursor Emit(OpCode op, MethodBase m) => Insert(op, Context.Import(m));
-    public ILCursor Emit(OpCode op, FieldInfo f) => Insert(op, Context.Import(f));
-    public ILCursor Emit(OpCode op, Type t) => Insert(op, Context.Import(t));
 
     public ILCursor Emit(OpCode op, ILLabel label)
     {
