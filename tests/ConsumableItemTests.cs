@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using RWCustom;
 using ShroudedAssembly.Host;
 using ShroudedAssembly.Items;
@@ -86,6 +87,12 @@ public class ConsumableItemTests
             Assert.True(fruit.firstChunk.pos.DistLess(fruitPos, 5f), fruit.firstChunk.pos.ToString());
         }
         Assert.All(items, i => Assert.False(i.isConsumed));
+
+        // Crystals placed three tiles left and right of that stalk's root share the root.
+        static Vector2 Root(PureCrystalStalk stalk) => (Vector2)typeof(PureCrystalStalk).GetField("_stuckPos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stalk);
+        Vector2 root = Root(room.updateList.OfType<PureCrystalStalk>().Single());
+        Room shared = PlacedRoom(-1, (PlacedObjectType.PureCrystalPlant, crystalPos), (PlacedObjectType.PureCrystalPlant, new Vector2(root.x - 60f, 250f)), (PlacedObjectType.PureCrystalPlant, new Vector2(root.x + 60f, 250f)));
+        Assert.Equal(new[] { root, root, root }, shared.updateList.OfType<PureCrystalStalk>().Select(Root));
     }
 
     [Fact]
@@ -147,26 +154,29 @@ public class ConsumableItemTests
     {
         Room room = TestGame.Room();
         Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 10);
-        Lizard lizard = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 12);
-        Lizard outer = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 25);
-        PureCrystalWave wave = new PureCrystalWave(60f, new Vector2(230f, 70f), Color.green);
+        Lizard lizard = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 10);
+        Lizard outerLeft = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 5);
+        Lizard outerRight = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 16);
+        Lizard far = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 30);
+        // At the pair's feet the inner square reaches them before the outer one (2.5 radii) pushes them off.
+        PureCrystalWave wave = new PureCrystalWave(60f, new Vector2(210f, 70f), Color.green);
         room.AddObject(wave);
-        Creature[] all = { player, lizard, outer };
-        int[] deaf = new int[3], blind = new int[3];
-        float[] push = new float[3];
+        Creature[] all = { player, lizard, outerLeft, outerRight, far };
+        int[] deaf = new int[5], blind = new int[5];
+        float[] push = new float[5];
         for (int f = 0; f < 600 && !wave.slatedForDeletetion; f++)
         {
             room.game.Update();
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 5; i++)
             {
                 deaf[i] = Math.Max(deaf[i], all[i].deaf);
                 blind[i] = Math.Max(blind[i], all[i].blind);
                 push[i] = Math.Max(push[i], all[i].mainBodyChunk.vel.magnitude);
             }
         }
-        Assert.Equal(new[] { 80, 200, 0 }, deaf);
-        Assert.Equal(new[] { 400, 400, 0 }, blind);
-        Assert.All(push, p => Assert.True(p > 50f, string.Join(", ", push)));
+        Assert.Equal(new[] { 80, 200, 0, 0, 0 }, deaf);
+        Assert.Equal(new[] { 400, 400, 0, 0, 0 }, blind);
+        Assert.Equal(new[] { true, true, true, true, false }, push.Select(p => p > 50f));
         Assert.True(wave.slatedForDeletetion);
         Assert.Contains(room.game.soundLog, s => s.id == SoundID.Vulture_Grub_Red_Blink);
     }

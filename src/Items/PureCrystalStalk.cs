@@ -85,6 +85,7 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
             {
                 for (var px = -1; px < 2 && !anchored; px += 2)
                 {
+                    startX = tilePosition.x;
                     for (var step = Mathf.Min(20, Mathf.Abs(tilePosition.y - y)); step >= 0; step--)
                     {
                         if (!room.GetTile(startX + px, y).Solid

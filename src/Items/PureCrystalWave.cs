@@ -27,12 +27,11 @@ public sealed class PureCrystalWave : CosmeticSprite
     }
 
     /// <summary>
-    /// The outer square scales the corner coordinates themselves, not the size, so away from the
-    /// room origin it is offset rather than centred; a chunk inside it but not the inner square
+    /// The outer square, 2.5 radii around the impact; a chunk inside it but not the inner square
     /// gets a 150-unit push.
     /// </summary>
     private FloatRect FRect2
-        => new((pos.x - _currentRadius) * 2.5f, (pos.y - _currentRadius) * 2.5f, (pos.x + _currentRadius) * 2.5f, (pos.y + _currentRadius) * 2.5f);
+        => new(pos.x - (_currentRadius * 2.5f), pos.y - (_currentRadius * 2.5f), pos.x + (_currentRadius * 2.5f), pos.y + (_currentRadius * 2.5f));
 
     public PureCrystalWave(float radius, Vector2 pos, Color color)
     {
