@@ -147,14 +147,18 @@ public class BigGoldenPearlTests
     [Fact]
     public void OracleReadsItsOwnConversationWithTextPerOracle()
     {
-        Conversation.ID id = Conversation.DataPearlToConversation(Items.DataPearlType.BigGoldenPearl);
-        Assert.Equal(Items.ConversationID.Moon_BigGoldenPearl, id);
-        Assert.Equal(Conversation.ID.Moon_Pearl_Misc, Conversation.DataPearlToConversation(DataPearl.AbstractDataPearl.DataPearlType.Misc));
+        DataPearl golden = PlacedPearl(out Room room);
+        DataPearl plain = new DataPearl(new DataPearl.AbstractDataPearl(room.world, AbstractPhysicalObject.AbstractObjectType.DataPearl, null, golden.abstractPhysicalObject.pos, room.game.GetNewID(), -1, -1, null, DataPearl.AbstractDataPearl.DataPearlType.Misc), room.world);
+        static SLOracleBehaviorHasMark.MoonConversation Read(Oracle.OracleID oracle, DataPearl pearl)
+        {
+            SLOracleBehaviorHasMark moon = new SLOracleBehaviorHasMark(new Oracle(oracle));
+            moon.GrabObject(pearl);
+            return moon.currentConversation;
+        }
+        var (ss, sl, misc) = (Read(Oracle.OracleID.SS, golden), Read(Oracle.OracleID.SL, golden), Read(Oracle.OracleID.SL, plain));
 
-        var ss = new SLOracleBehaviorHasMark.MoonConversation(id, new SLOracleBehaviorHasMark(new Oracle(Oracle.OracleID.SS)), SLOracleBehaviorHasMark.MiscItemType.NA);
-        var sl = new SLOracleBehaviorHasMark.MoonConversation(id, new SLOracleBehaviorHasMark(new Oracle(Oracle.OracleID.SL)), SLOracleBehaviorHasMark.MiscItemType.NA);
-
-        string intro = ((Conversation.TextEvent)new SLOracleBehaviorHasMark.MoonConversation(Conversation.ID.Moon_Pearl_Misc, null, null).events[0]).text;
+        Assert.Equal((Items.ConversationID.Moon_BigGoldenPearl, Items.ConversationID.Moon_BigGoldenPearl, Conversation.ID.Moon_Pearl_Misc), (ss.id, sl.id, misc.id));
+        string intro = ((Conversation.TextEvent)misc.events[0]).text;
         Assert.Equal((9, 14), (ss.events.Count, sl.events.Count));
         Assert.All(new[] { ss, sl }, c => Assert.Equal(intro, ((Conversation.TextEvent)c.events[0]).text));
         Assert.NotEqual(((Conversation.TextEvent)ss.events[1]).text, ((Conversation.TextEvent)sl.events[1]).text);

@@ -27,17 +27,18 @@ public class ConsumableItemTests
     }
 
     [Fact]
-    public void RegistryMakesBothTypesConsumableRealizesThemAndGivesTheirIcons()
+    public void SandboxSpawnsBothAsConsumablesWhereTheirIconsArePlacedAndGivesTheirIcons()
     {
         Room room = TestGame.Room();
+        SandboxGameSession sandbox = new SandboxGameSession(room.game);
         foreach (var (type, cls, sprite, color) in new[] {
             (AbstractObjectType.PureCrystal, typeof(RealizedPureCrystal), "Symbol_PureCrystal", new Color(0f, 1f, 0.47058824f)),
             (AbstractObjectType.RockFruit, typeof(RealizedRockFruit), "Symbol_RockFruit", new Color(0.31f, 0.2f, 0.47f)) })
         {
-            Assert.True(AbstractConsumable.IsTypeConsumable(type));
-            AbstractConsumable item = new AbstractConsumable(room.world, type, null, room.GetWorldCoordinate(new IntVector2(5, 3)), room.game.GetNewID(), -1, -1, null);
-            item.Realize();
+            sandbox.SpawnEntity(new ArenaBehaviors.SandboxEditor.PlacedIconData(room.MiddleOfTile(5, 3), new IconSymbol.IconSymbolData(CreatureTemplate.Type.StandardGroundCreature, type, 0), room.game.GetNewID()));
+            AbstractConsumable item = Assert.IsType<AbstractConsumable>(room.abstractRoom.entities.Last());
             Assert.IsType(cls, item.realizedObject);
+            Assert.Equal(room.MiddleOfTile(5, 3), item.realizedObject.firstChunk.pos);
             Assert.Equal(sprite, ItemSymbol.SpriteNameForItem(type, 0));
             Assert.Equal(color, ItemSymbol.ColorForItem(type, 0));
             Assert.Equal(type, ItemSymbol.SymbolDataFromItem(item).Value.itemType);
@@ -233,8 +234,9 @@ public class ConsumableItemTests
         SLOracleBehaviorHasMark moon = new SLOracleBehaviorHasMark(new Oracle(Oracle.OracleID.SL));
         foreach (var (type, misc, line) in new[] { (AbstractObjectType.PureCrystal, MiscItemType.PureCrystal, "crystalline fruit"), (AbstractObjectType.RockFruit, MiscItemType.RockFruit, "shelled fruit") })
         {
-            Assert.Equal(misc, moon.TypeOfMiscItem(TestGame.Spawn<PhysicalObject>(room, type, 10)));
-            SLOracleBehaviorHasMark.MoonConversation talk = new SLOracleBehaviorHasMark.MoonConversation(Conversation.ID.Moon_Misc_Item, moon, misc);
+            moon.GrabObject(TestGame.Spawn<PhysicalObject>(room, type, 10));
+            SLOracleBehaviorHasMark.MoonConversation talk = moon.currentConversation;
+            Assert.Equal((Conversation.ID.Moon_Misc_Item, misc), (talk.id, talk.describeItem));
             Assert.Contains(line, ((Conversation.TextEvent)talk.events.Single()).text);
         }
     }

@@ -57,7 +57,8 @@ public class PlacedObjectTests
             // Each update is a batch of one: +0.025 heating, -0.01 cooling.
             if (!player.dead) Assert.Equal(0.015f * frames, Heat(player), 3);
             if (frames == 1) Assert.Equal(0.909f, tint.color.g, 3);
-            if (frames == 66) { Assert.Equal(Color.red, tint.color.CloneWithNewAlpha(1f)); Assert.True(tint.color.a > 0.19f); }
+            // Near full heat the tint's 0.197 alpha is shared out: halved for the one living player.
+            if (frames == 66) { Assert.Equal(Color.red, tint.color.CloneWithNewAlpha(1f)); Assert.Equal(0.0985f, tint.color.a, 4); }
         }
         Assert.Equal(67, frames);
         Assert.Equal(-1f, Heat(player));
@@ -68,10 +69,16 @@ public class PlacedObjectTests
     {
         Room room = TestGame.Room(beforeLoad: r => { Place(r, Coil, 200, 40); Place(r, Coil, 600, 40); });
         Lizard lizard = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 11);
+        Centipede centipede = TestGame.Spawn<Centipede>(room, CreatureTemplate.Type.Centipede, 31);
+        TubeWorm worm = TestGame.Spawn<TubeWorm>(room, CreatureTemplate.Type.TubeWorm, 20);
+        (worm.tongues[1].Attached, worm.tongues[1].AttachedPos) = (true, new Vector2(210f, 50f));
         float[] heat = new float[4];
         for (int i = 0; i < 4; i++) { room.game.Update(); heat[i] = Heat(lizard); }
         // Two coils make batches of two; a batch adds its largest value, so only the far coil's coolings lower it.
         Assert.Equal(new[] { 0.025f, 0.04f, 0.065f, 0.08f }, heat.Select(h => (float)Math.Round(h, 4)));
+        // A tube worm heats through its tongue on the coil like the lizard does; a centipede on the other coil never heats.
+        Assert.Equal(heat[3], Heat(worm));
+        Assert.Equal(-1f, Heat(centipede));
     }
 
     [Fact]
@@ -173,16 +180,15 @@ public class PlacedObjectTests
     [Fact]
     public void ShelterSpawnsOnAFloorTileInsideASpawnRectOrKeepsItsDefault()
     {
-        Room Shelter(float y) => TestGame.Room(beforeLoad: r =>
+        IntVector2 SpawnedIn(float y)
         {
-            r.abstractRoom.shelter = true;
-            r.shelterDoor = new ShelterDoor { playerSpawnPos = new IntVector2(5, 5) };
-            Place(r, SpawnSpot, 200, y);
-        });
-        IntVector2 spot = Shelter(40).shelterDoor.playerSpawnPos;
+            Room shelter = TestGame.Room(beforeLoad: r => { r.abstractRoom.shelter = true; Place(r, SpawnSpot, 200, y); });
+            return shelter.GetTilePosition(TestGame.Spawn<Player>(shelter, CreatureTemplate.Type.Slugcat, 30).mainBodyChunk.pos);
+        }
+        IntVector2 spot = SpawnedIn(40);
         Assert.Equal(2, spot.y);
         Assert.InRange(spot.x, 10, 12);
-        Assert.Equal(new IntVector2(5, 5), Shelter(200).shelterDoor.playerSpawnPos);
+        Assert.Equal(new IntVector2(24, 15), SpawnedIn(200));
     }
 
     [Fact]

@@ -34,16 +34,16 @@ public class SpawnAndFogGulchTests
     [Fact]
     public void ArenaPlacementBecomesASpearWhileExoticItemsAreLockedAndTheUnlockIsMissing()
     {
-        Room room = TestGame.Room();
-        ArenaGameSession arena = new ArenaGameSession(room.game);
-        room.game.session = arena;
-        arena.arenaSitting.multiplayerUnlocks.ExoticItems = 0f;
-
-        arena.SpawnItem(room, Placement(MultiplayerItemType.RockFruit, 1f, 5));
-        arena.SpawnItem(room, Placement(MultiplayerItemType.PureCrystal, 0f, 10));
-        arena.arenaSitting.multiplayerUnlocks.unlockedItems.Add("PureCrystal");
-        arena.SpawnItem(room, Placement(MultiplayerItemType.PureCrystal, 1f, 15));
-        arena.SpawnItem(room, Placement(PlacedObject.MultiplayerItemData.Type.Rock, 1f, 20));
+        Room room = TestGame.Room("SU_A01", r =>
+        {
+            ArenaGameSession arena = new ArenaGameSession(r.game);
+            r.game.session = arena;
+            arena.arenaSitting.multiplayerUnlocks.ExoticItems = 0f;
+            arena.arenaSitting.multiplayerUnlocks.unlockedItems.Add("PureCrystal");
+            r.roomSettings.placedObjects.AddRange(new[] {
+                Placement(MultiplayerItemType.RockFruit, 1f, 5), Placement(MultiplayerItemType.PureCrystal, 0f, 10),
+                Placement(MultiplayerItemType.PureCrystal, 1f, 15), Placement(PlacedObject.MultiplayerItemData.Type.Rock, 1f, 20) });
+        });
 
         AbstractPhysicalObject[] spawned = room.abstractRoom.entities.Cast<AbstractPhysicalObject>().ToArray();
         Assert.Equal(new[] { "Spear", "PureCrystal", "Rock" }, spawned.Select(o => o.type.value));
@@ -78,29 +78,33 @@ public class SpawnAndFogGulchTests
     }
 
     [Fact]
-    public void DropBugsTrackBothItemsAndOthersByTheGamesRule()
+    public void DropBugHoldsItsItemInTheRoomAndTracksBothItemsAndOthersByTheGamesRule()
     {
-        Room room = TestGame.Room();
-        AbstractCreature bug = DropBugs(room, 1)[0];
-        IUseItemTracker ai = new DropBugAI(bug, room.world);
-        AbstractPhysicalObject Item(AbstractPhysicalObject.AbstractObjectType t) => new AbstractPhysicalObject(room.world, t, null, bug.pos, room.game.GetNewID());
+        Room room = TestGame.Room("FO_A01");
+        Random.InitState(6);
+        DropBug bug = TestGame.Spawn<DropBug>(room, CreatureTemplate.Type.DropBug, 10);
+        PhysicalObject held = bug.grasps[0].grabbed;
+        Assert.Same(room, held.room);
+        Assert.Same(held.abstractPhysicalObject, Held(bug.abstractCreature));
+        foreach (var t in new[] { AbstractObjectType.PureCrystal, AbstractObjectType.RockFruit, AbstractPhysicalObject.AbstractObjectType.Spear, AbstractPhysicalObject.AbstractObjectType.Rock })
+            TestGame.Spawn<PhysicalObject>(room, t, 20);
 
-        Assert.True(ai.TrackItem(Item(AbstractObjectType.RockFruit)));
-        Assert.True(ai.TrackItem(Item(AbstractObjectType.PureCrystal)));
-        Assert.True(ai.TrackItem(Item(AbstractPhysicalObject.AbstractObjectType.Spear)));
-        Assert.False(ai.TrackItem(Item(AbstractPhysicalObject.AbstractObjectType.Rock)));
+        room.game.Update();
+        Assert.Equal(new[] { "RockFruit", "PureCrystal", "RockFruit", "Spear" }, bug.AI.modules.OfType<ItemTracker>().Single().items.Select(o => o.type.value));
     }
 
-    /// <summary>A room with a player in it and the game's music player, which is taken away again after the test.</summary>
+    /// <summary>A room with a player in it and the game's music player, whose songs are cleared again after the test.</summary>
     static void WithMusic(string roomName, int ticksLeft, Action<Music.MusicPlayer, Room, Player> test)
     {
         Room room = TestGame.Room(roomName);
         Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 10);
         room.world.rainCycle.timer = room.world.rainCycle.cycleLength - ticksLeft - 1;
-        Music.MusicPlayer music = new Music.MusicPlayer(room.game.manager);
+        Music.MusicPlayer music = room.game.manager.musicPlayer;
         try { test(music, room, player); }
-        finally { room.game.manager.musicPlayer = null; }
+        finally { music.song = music.nextSong = null; }
     }
+
+    static void UntilTheRain(Room room) { while (room.world.rainCycle.timer < room.world.rainCycle.cycleLength) room.game.Update(); }
 
     /// <summary>Takes the player through to a new room of the same world.</summary>
     static void MoveTo(Player player, string roomName)
@@ -134,13 +138,13 @@ public class SpawnAndFogGulchTests
             Assert.Equal(0.3f, song.baseVolume, 4);
             Assert.False(song.FadingOut);
 
-            music.RainRequestStopSong();
+            UntilTheRain(room);
             Assert.Equal(-1f, song.fadeOutTime);
         });
     }
 
     [Fact]
-    public void FogghornIsQueuedOnceBehindAPlayingSong()
+    public void FogghornIsQueuedOnceBehindAPlayingSongThatTheRainStops()
     {
         WithMusic("FO_A01", 100, (music, room, player) =>
         {
@@ -151,6 +155,8 @@ public class SpawnAndFogGulchTests
             for (int i = 0; i < 10; i++) room.game.Update();
             Assert.Same(other, music.song);
             Assert.Same(queued, music.nextSong);
+            UntilTheRain(room);
+            Assert.Equal(400f, other.fadeOutTime);
         });
     }
 
@@ -180,7 +186,6 @@ public class SpawnAndFogGulchTests
 
     static Player Slugcat(Room room, SlugcatStats.Name name, bool npc = false)
     {
-        room.game.cameras[0].hud = new HUD.HUD();
         Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 10);
         player.SlugCatClass = name;
         player.isNPC = npc;

@@ -133,6 +133,19 @@ public interface IUseItemTracker
     bool TrackItem(AbstractPhysicalObject obj);
 }
 
+/// <summary>Tracks the items in its creature's room that its AI says it wants to track.</summary>
+public class ItemTracker : AIModule
+{
+    public List<AbstractPhysicalObject> items = new List<AbstractPhysicalObject>();
+    public ItemTracker(ArtificialIntelligence AI) : base(AI) { }
+
+    public override void Update()
+    {
+        foreach (AbstractWorldEntity e in AI.creature.Room.entities)
+            if (e is AbstractPhysicalObject o && !items.Contains(o) && ((IUseItemTracker)AI).TrackItem(o)) items.Add(o);
+    }
+}
+
 public class PreyTracker : AIModule
 {
     public float frustrationSpeed, persistanceBias;

@@ -34,6 +34,9 @@ public class AbstractCreature : AbstractPhysicalObject
         else if (creatureTemplate.type == CreatureTemplate.Type.Scavenger) realizedObject = new Scavenger(this, world);
         else if (creatureTemplate.TopAncestor().type == CreatureTemplate.Type.StandardGroundCreature && creatureTemplate.type.value.Contains("Lizard")) realizedObject = new Lizard(this, world);
         else if (creatureTemplate.type == CreatureTemplate.Type.BigSpider || creatureTemplate.type == CreatureTemplate.Type.SpitterSpider) realizedObject = new BigSpider(this, world);
+        else if (creatureTemplate.type == CreatureTemplate.Type.DropBug) realizedObject = new DropBug(this, world);
+        else if (creatureTemplate.type == CreatureTemplate.Type.TubeWorm) realizedObject = new TubeWorm(this, world);
+        else if (creatureTemplate.type == CreatureTemplate.Type.Centipede) realizedObject = new Centipede(this, world);
         InitiateAI();
     }
 
@@ -44,6 +47,7 @@ public class AbstractCreature : AbstractPhysicalObject
         if (realizedObject is Lizard) abstractAI.RealAI = new LizardAI(this, world);
         else if (realizedObject is Scavenger) abstractAI.RealAI = new ScavengerAI(this, world);
         else if (realizedObject is BigSpider) abstractAI.RealAI = new BigSpiderAI(this, world);
+        else if (realizedObject is DropBug) abstractAI.RealAI = new DropBugAI(this, world);
     }
 
     public override void RealizeInRoom()
@@ -53,6 +57,15 @@ public class AbstractCreature : AbstractPhysicalObject
         if (realizedCreature == null || room == null) return;
         realizedCreature.PlaceInRoom(room);
         abstractAI?.RealAI?.NewRoom(room);
+        // What it carries enters the room with it, held in the grasp its grip names.
+        for (int i = 0; i < stuckObjects.Count; i++)
+            if (stuckObjects[i] is CreatureGripStick s && s.A == this && s.B.realizedObject == null)
+            {
+                s.B.pos = pos;
+                room.abstractRoom.AddEntity(s.B);
+                realizedCreature.grasps[s.grasp] = new Creature.Grasp(realizedCreature, s.B.realizedObject, s.grasp, 0, Creature.Grasp.Shareability.CanOnlyShareWithNonExclusive, 0.5f, false);
+                s.B.realizedObject.Grabbed(realizedCreature.grasps[s.grasp]);
+            }
     }
 
     public bool WantToStayInDenUntilEndOfCycle() => false;

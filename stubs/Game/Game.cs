@@ -98,7 +98,7 @@ public class ProcessManager
     public MainLoopProcess currentMainLoop;
     public RainWorld rainWorld;
     public Music.MusicPlayer musicPlayer;
-    public ProcessManager(RainWorld rainWorld) { this.rainWorld = rainWorld; rainWorld.processManager = this; }
+    public ProcessManager(RainWorld rainWorld) { this.rainWorld = rainWorld; rainWorld.processManager = this; musicPlayer = new Music.MusicPlayer(this); }
 }
 
 public struct PlayedSound
@@ -143,6 +143,7 @@ public class RainWorldGame
         for (int i = 0; i < world.abstractRooms.Count; i++) world.abstractRooms[i].realizedRoom?.Update();
         for (int i = 0; i < cameras.Length; i++) cameras[i].Update();
         manager.musicPlayer?.Update();
+        if (world.rainCycle.timer == world.rainCycle.cycleLength) manager.musicPlayer?.RainRequestStopSong();
     }
 }
 
@@ -188,9 +189,9 @@ public class SandboxGameSession : ArenaGameSession
     public void SpawnEntity(ArenaBehaviors.SandboxEditor.PlacedIconData p) => HookEndpoint<On.SandboxGameSession.orig_SpawnEntity>.Chain(this, p);
     private void orig_SpawnEntity(ArenaBehaviors.SandboxEditor.PlacedIconData p)
     {
-        WorldCoordinate pos = new WorldCoordinate(0, -1, -1, -1);
+        WorldCoordinate pos = new WorldCoordinate(0, Mathf.FloorToInt(p.pos.x / 20f), Mathf.FloorToInt(p.pos.y / 20f), -1);
         if (p.data.itemType != null && game.world.GetAbstractRoom(0) is AbstractRoom r)
-            r.AddEntity(new AbstractPhysicalObject(game.world, p.data.itemType, null, pos, p.ID));
+            r.AddEntity(AbstractConsumable.IsTypeConsumable(p.data.itemType) ? new AbstractConsumable(game.world, p.data.itemType, null, pos, p.ID, -1, -1, null) : new AbstractPhysicalObject(game.world, p.data.itemType, null, pos, p.ID));
     }
 }
 

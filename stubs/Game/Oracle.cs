@@ -84,11 +84,18 @@ public class SLOracleBehaviorHasMark
 
     public Oracle oracle;
     public PhysicalObject holdingObject;
+    public MoonConversation currentConversation;
 
     public SLOracleBehaviorHasMark(Oracle oracle) { this.oracle = oracle; }
 
     public void GrabObject(PhysicalObject item) => HookEndpoint<On.SLOracleBehaviorHasMark.orig_GrabObject>.Chain(this, item);
-    private void orig_GrabObject(PhysicalObject item) => holdingObject = item;
+    /// <summary>Takes the item and talks about it: a pearl is read, anything else described.</summary>
+    private void orig_GrabObject(PhysicalObject item)
+    {
+        holdingObject = item;
+        if (item is DataPearl pearl) currentConversation = new MoonConversation(Conversation.DataPearlToConversation(pearl.AbstractPearl.dataPearlType), this, MiscItemType.NA);
+        else currentConversation = new MoonConversation(Conversation.ID.Moon_Misc_Item, this, TypeOfMiscItem(item));
+    }
 
     public MiscItemType TypeOfMiscItem(PhysicalObject testItem) => HookEndpoint<On.SLOracleBehaviorHasMark.orig_TypeOfMiscItem>.Chain(this, testItem);
     private MiscItemType orig_TypeOfMiscItem(PhysicalObject testItem) =>

@@ -41,6 +41,21 @@ public class Player : Creature
     {
         bodyChunks = new[] { new BodyChunk(this, 0, default, 9f, 0.35f), new BodyChunk(this, 1, default, 8f, 0.35f) };
         bodyChunkConnections = new[] { new BodyChunkConnection(bodyChunks[0], bodyChunks[1], 17f, BodyChunkConnection.Type.Normal, 1f, 0.5f) };
+        world.game.AlivePlayers.Add(abstractCreature);
+    }
+
+    /// <summary>In a shelter it stands where the door lets players out; the camera following it gets its HUD.</summary>
+    public override void PlaceInRoom(Room placeRoom)
+    {
+        if (placeRoom.shelterDoor != null) abstractCreature.pos = placeRoom.GetWorldCoordinate(placeRoom.shelterDoor.playerSpawnPos);
+        base.PlaceInRoom(placeRoom);
+        placeRoom.game.cameras[0].hud ??= new HUD.HUD();
+    }
+
+    public override void Die()
+    {
+        base.Die();
+        abstractCreature.world.game.AlivePlayers.Remove(abstractCreature);
     }
 
     public override void Update(bool eu) => HookEndpoint<On.Player.orig_Update>.Chain(this, eu);
@@ -175,9 +190,20 @@ public class DropBugAbstractAI : AbstractCreatureAI
     private void orig_ctor(World world, AbstractCreature parent) { }
 }
 
+public class DropBug : Creature
+{
+    public DropBug(AbstractCreature abstractCreature, World world) : base(abstractCreature, world) { bodyChunks = new[] { new BodyChunk(this, 0, default, 6f, 0.3f) }; }
+
+    public override void Update(bool eu)
+    {
+        base.Update(eu);
+        if (!dead && room != null) AI?.Update();
+    }
+}
+
 public class DropBugAI : ArtificialIntelligence, IUseItemTracker
 {
-    public DropBugAI(AbstractCreature creature, World world) : base(creature, world) { }
+    public DropBugAI(AbstractCreature creature, World world) : base(creature, world) { AddModule(new ItemTracker(this)); }
 
     bool IUseItemTracker.TrackItem(AbstractPhysicalObject obj) => IUseItemTracker_TrackItem(obj);
     public bool IUseItemTracker_TrackItem(AbstractPhysicalObject obj) => HookEndpoint<On.DropBugAI.orig_IUseItemTracker_TrackItem>.Chain(this, obj);

@@ -101,10 +101,12 @@ public class Room
     public void Loaded() => HookEndpoint<On.Room.orig_Loaded>.Chain(this);
     private void orig_Loaded()
     {
+        if (abstractRoom.shelter) shelterDoor = new ShelterDoor { playerSpawnPos = new IntVector2(TileWidth / 2, TileHeight / 2) };
         for (int i = 0; i < roomSettings.placedObjects.Count; i++)
         {
             PlacedObject p = roomSettings.placedObjects[i];
-            if (p.active && p.type == PlacedObject.Type.MultiplayerItem && game != null) SpawnMultiplayerItem(p);
+            if (p.active && p.type == PlacedObject.Type.MultiplayerItem && game != null)
+                if (game.IsArenaSession) game.GetArenaGameSession.SpawnItem(this, p); else SpawnMultiplayerItem(p);
         }
         for (int i = 0; i < abstractRoom.entities.Count; i++)
             if (abstractRoom.entities[i] is AbstractPhysicalObject o && o.realizedObject == null) o.RealizeInRoom();
