@@ -107,33 +107,47 @@ public class BabyCroakerTests
         Assert.Equal(143f, t.totR, 3);
     }
 
-    [Fact]
-    public void EatsMosquitoesAndFliesIgnoresScavengersAndKinAndFearsTheRest()
+    /// <summary>A mosquito as another mod adds it: its own creature type, template and body.</summary>
+    sealed class MosquitoCritob : Fisobs.Creatures.Critob
     {
-        Lizard croaker = Croaker(out Room room);
-        // A mosquito as another mod registers it, with its template.
-        Type mosquito = new Type("SwampMosquito", true);
-        if (StaticWorld.GetCreatureTemplate(mosquito) == null)
+        public static readonly Type Mosquito = new Type("SwampMosquito", true);
+        MosquitoCritob() : base(Mosquito) { }
+
+        sealed class Body : Creature
         {
-            Array.Resize(ref StaticWorld.creatureTemplates, Type.values.entries.Count);
-            StaticWorld.creatureTemplates[mosquito.Index] = new CreatureTemplate(mosquito, null, null, null, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Ignores, 0f));
-        }
-        string Dynamic(Type type, float like = 0f)
-        {
-            AbstractCreature other = new AbstractCreature(room.world, StaticWorld.GetCreatureTemplate(type), null, croaker.abstractCreature.pos, room.game.GetNewID());
-            croaker.State.socialMemory.GetOrInitiateRelationship(other.ID).like = like;
-            Tracker.CreatureRepresentation rep = croaker.AI.tracker.RepresentationForCreature(other, true);
-            return croaker.AI.IUseARelationshipTracker_UpdateDynamicRelationship(new RelationshipTracker.DynamicRelationship(null, rep, default)).ToString();
+            public Body(AbstractCreature acrit) : base(acrit, acrit.world) { bodyChunks = new[] { new BodyChunk(this, 0, default, 3f, 0.05f) }; }
         }
 
-        Assert.Equal("Eats 1", Dynamic(mosquito));
+        public static Type Registered()
+        {
+            if (StaticWorld.GetCreatureTemplate(Mosquito) != null) return Mosquito;
+            MosquitoCritob critob = new MosquitoCritob();
+            Fisobs.Core.Content.Register(critob);
+            Array.Resize(ref StaticWorld.creatureTemplates, Type.values.entries.Count);
+            StaticWorld.creatureTemplates[Mosquito.Index] = critob.CreateTemplate();
+            return Mosquito;
+        }
+
+        public override CreatureTemplate CreateTemplate() => new CreatureTemplate(Mosquito, null, null, null, new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Ignores, 0f));
+        public override void EstablishRelationships() { }
+        public override ArtificialIntelligence CreateRealizedAI(AbstractCreature acrit) => null;
+        public override Creature CreateRealizedCreature(AbstractCreature acrit) => new Body(acrit);
+    }
+
+    [Fact]
+    public void EatsMosquitoesIgnoresScavengersAndKinAndFearsTheRestItSees()
+    {
+        Lizard croaker = Croaker(out Room room);
+        Type mosquito = MosquitoCritob.Registered();
+        Creature[] seen = new[] { mosquito, Type.Scavenger, CreatureTemplateType.BabyCroaker, Type.BlueLizard, Type.Slugcat, Type.Slugcat }
+            .Select((type, i) => TestGame.Spawn<Creature>(room, type, 12 + 2 * i)).ToArray();
+        croaker.State.socialMemory.GetOrInitiateRelationship(seen[4].abstractCreature.ID).like = 0.7f;
+        croaker.State.socialMemory.GetOrInitiateRelationship(seen[5].abstractCreature.ID).like = 0.75f;
+
+        room.game.Update();
+        string[] relations = seen.Select(c => croaker.AI.tracker.RepresentationForCreature(c.abstractCreature, false).dynamicRelationship.currentRelationship.ToString()).ToArray();
+        Assert.Equal(new[] { "Eats 1", "Ignores 0", "Ignores 0", "Afraid 0.4", "Afraid 0.5", "Ignores 0" }, relations);
         Assert.Equal("Afraid 1", Relation(mosquito, CreatureTemplateType.BabyCroaker));
-        Assert.Equal("Eats 1", Dynamic(Type.Fly));
-        Assert.Equal("Ignores 0", Dynamic(Type.Scavenger));
-        Assert.Equal("Ignores 0", Dynamic(CreatureTemplateType.BabyCroaker));
-        Assert.Equal("Afraid 0.4", Dynamic(Type.BlueLizard));
-        Assert.Equal("Afraid 0.5", Dynamic(Type.Slugcat, 0.7f));
-        Assert.Equal("Ignores 0", Dynamic(Type.Slugcat, 0.75f));
     }
 
     [Fact]

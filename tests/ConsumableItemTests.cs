@@ -67,6 +67,8 @@ public class ConsumableItemTests
     [Fact]
     public void PlacedItemsSpawnUnconsumedOnFirstLoadAndHangOnTheirStalks()
     {
+        // The stalk's coil rolls on the shared random stream; a fixed seed keeps its sway the same whichever tests ran before.
+        UnityEngine.Random.InitState(3);
         Vector2 crystalPos = new Vector2(210f, 150f), fruitPos = new Vector2(410f, 300f);
         Room room = PlacedRoom(2, (PlacedObjectType.PureCrystalPlant, crystalPos), (PlacedObjectType.RockFruit, fruitPos), (PlacedObjectType.RockFruit, new Vector2(610f, 300f)));
         AbstractConsumable[] items = room.abstractRoom.entities.OfType<AbstractConsumable>().ToArray();

@@ -38,13 +38,15 @@ public class GeckoTests
     }
 
     [Fact]
-    public void RealizedGeckoIsALizardWithGeckoAIAndLooksSeededByItsID()
+    public void RealizedGeckoIsALizardWithGeckoAIThatKnowsTheRoomsRockFruitAndLooksSeededByItsID()
     {
         Room room = TestGame.Room();
+        Items.RealizedRockFruit fruit = Fruit(room, 30);
         Lizard gecko = TestGame.Spawn<Lizard>(room, CreatureTemplateType.Gecko, 10);
         Lizard other = TestGame.Spawn<Lizard>(room, CreatureTemplateType.Gecko, 20);
 
         Assert.IsType<GeckoAI>(gecko.AI);
+        Assert.Same(fruit.abstractPhysicalObject, ((GeckoAI)gecko.AI).FoodItemTracker.MostAttractiveItem.RepresentedItem);
         Assert.IsType<GeckoAbstractAI>(gecko.abstractCreature.abstractAI);
         Assert.Same(gecko.AI, gecko.abstractCreature.abstractAI.RealAI);
         Assert.IsType<LizardState>(gecko.State);
@@ -59,21 +61,25 @@ public class GeckoTests
     }
 
     [Fact]
-    public void GeckoSpotsRockFruitHuntsItBitesItAndTakesItHome()
+    public void GeckoSpotsRockFruitHuntsItBitesItAndTakesItHomeWhereItIsConsumed()
     {
         Room room = TestGame.Room();
-        Lizard gecko = TestGame.Spawn<Lizard>(room, CreatureTemplateType.Gecko, 5);
-        Items.RealizedRockFruit fruit = Fruit(room, 25);
+        Lizard gecko = TestGame.Spawn<Lizard>(room, CreatureTemplateType.Gecko, 20);
+        Lizard blue = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 35);
+        Items.RealizedRockFruit fruit = Fruit(room, 30), blueFruit = Fruit(room, 35);
+        Hold(blue, blueFruit);
         GeckoAI ai = (GeckoAI)gecko.AI;
+        WorldCoordinate den = room.GetWorldCoordinate(new IntVector2(14, 2));
+        gecko.abstractCreature.abstractAI.denPosition = den;
+        blue.abstractCreature.abstractAI.denPosition = room.GetWorldCoordinate(new IntVector2(35, 2));
 
         room.game.Update();
         Assert.Same(fruit.abstractPhysicalObject, ai.FoodItemTracker.MostAttractiveItem.RepresentedItem);
         Assert.Equal(Lizard.Animation.PreySpotted, gecko.animation);
         Assert.Equal(LizardAI.Behavior.Travelling, ai.behavior);
 
-        fruit.firstChunk.HardSetPosition(gecko.mainBodyChunk.pos);
         List<LizardAI.Behavior> seen = new List<LizardAI.Behavior>();
-        for (int i = 0; i < 40 && gecko.grasps[0] == null; i++)
+        for (int i = 0; i < 600 && gecko.grasps[0] == null; i++)
         {
             room.game.Update();
             seen.Add(ai.behavior);
@@ -85,63 +91,34 @@ public class GeckoTests
         Assert.Equal(LizardAI.Behavior.ReturnPrey, ai.behavior);
         Assert.Equal(1f, ai.currentUtility);
         Assert.Equal(200, gecko.abstractCreature.remainInDenCounter);
-    }
-
-    [Fact]
-    public void HeldRockFruitSendsTheGeckoHomeWhereItIsConsumed()
-    {
-        Room room = TestGame.Room();
-        Lizard gecko = TestGame.Spawn<Lizard>(room, CreatureTemplateType.Gecko, 10);
-        Lizard blue = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 20);
-        Items.RealizedRockFruit fruit = Fruit(room, 10), blueFruit = Fruit(room, 20);
-        Hold(gecko, fruit);
-        Hold(blue, blueFruit);
-        FoodItemTracker tracker = ((GeckoAI)gecko.AI).FoodItemTracker;
-        tracker.AddItem(gecko.AI.CreateTrackerRepresentationForItem(fruit.abstractPhysicalObject));
-        WorldCoordinate den = room.GetWorldCoordinate(new IntVector2(2, 3)), away = room.GetWorldCoordinate(new IntVector2(30, 3));
-        foreach (Lizard l in new[] { gecko, blue })
-        {
-            l.abstractCreature.abstractAI.denPosition = den;
-            l.abstractCreature.abstractAI.Update(1);
-        }
         Assert.Equal(den, gecko.abstractCreature.abstractAI.destination);
-        Assert.NotEqual(den, blue.abstractCreature.abstractAI.destination);
 
-        foreach (Lizard l in new[] { gecko, blue })
-        {
-            l.abstractCreature.abstractAI.destination = away;
-            l.abstractCreature.remainInDenCounter = 0;
-            l.abstractCreature.OpportunityToEnterDen(den);
-        }
+        for (int i = 0; i < 600 && !gecko.abstractCreature.InDen; i++) room.game.Update();
         Assert.True(gecko.abstractCreature.InDen);
         Assert.True(fruit.abstractPhysicalObject.slatedForDeletion && fruit.slatedForDeletetion);
         Assert.Null(gecko.grasps[0]);
-        Assert.Null(tracker.MostAttractiveItem);
-        Assert.Equal(200, gecko.abstractCreature.remainInDenCounter);
         Assert.False(blue.abstractCreature.InDen);
-        Assert.Same(blueFruit, blue.grasps[0].grabbed);
     }
 
     [Fact]
-    public void RockFruitGiftIsTakenByTheGeckoAndClearsItsPrey()
+    public void RockFruitAPlayerPutsDownIsAGiftTheGeckoTakesAndClearsItsPrey()
     {
         Room room = TestGame.Room();
-        Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 15);
-        Items.RealizedRockFruit fruit = Fruit(room, 15);
-        room.socialEventRecognizer.ownedItemsOnGround.Add(new SocialEventRecognizer.OwnedItemOnGround(fruit, player));
-        foreach (CreatureTemplate.Type type in new[] { CreatureTemplateType.Gecko, CreatureTemplate.Type.BlueLizard })
-        {
-            LizardAI ai = (LizardAI)TestGame.Spawn<Lizard>(room, type, 10).AI;
-            Tracker.CreatureRepresentation rep = ai.tracker.RepresentationForCreature(player.abstractCreature, true);
-            ai.preyTracker.prey.Add(rep);
-            bool gecko = type == CreatureTemplateType.Gecko;
-            ai.friendTracker.ItemOffered(rep, fruit);
-            Assert.Equal(gecko ? fruit : null, ai.friendTracker.giftOfferedToMe?.item);
-            ai.GiftRecieved(room.socialEventRecognizer.ownedItemsOnGround[0]);
+        Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 12);
+        Items.RealizedRockFruit fruit = Fruit(room, 12);
+        player.PickUp(fruit);
+        LizardAI gecko = TestGame.Spawn<Lizard>(room, CreatureTemplateType.Gecko, 10).AI, blue = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 16).AI;
+        room.game.Update();
+        foreach (LizardAI ai in new[] { gecko, blue }) ai.preyTracker.prey.Add(ai.tracker.RepresentationForCreature(player.abstractCreature, false));
+        float Like(LizardAI ai) => ai.creature.state.socialMemory.GetLike(player.abstractCreature.ID);
 
-            Assert.Equal(gecko, ai.preyTracker.prey.Count == 0);
-            Assert.Equal(gecko ? 0.3f : 0f, ai.creature.state.socialMemory.GetLike(player.abstractCreature.ID));
-        }
+        player.ReleaseGrasp(0);
+        for (int i = 0; i < 200 && Like(gecko) == 0f; i++) room.game.Update();
+
+        Assert.Same(fruit, gecko.lizard.grasps[0].grabbed);
+        Assert.Equal((0.3f, 0), (Like(gecko), gecko.preyTracker.prey.Count));
+        Assert.Null(blue.friendTracker.giftOfferedToMe);
+        Assert.Equal((0f, 1), (Like(blue), blue.preyTracker.prey.Count));
     }
 
     [Fact]

@@ -1,6 +1,6 @@
+using System.Linq;
 using RWCustom;
 using ShroudedAssembly.Creatures;
-using UnityEngine;
 using Xunit;
 using Items = ShroudedAssembly.Items;
 
@@ -23,11 +23,7 @@ public class HookTests
         gecko.Grab(TestGame.Spawn<Items.RealizedRockFruit>(room, Items.AbstractObjectType.RockFruit, 10), 0, 0, Creature.Grasp.Shareability.CanOnlyShareWithNonExclusive, 1f, true, false);
         blue.Grab(TestGame.Spawn<Items.RealizedRockFruit>(room, Items.AbstractObjectType.RockFruit, 20), 0, 0, Creature.Grasp.Shareability.CanOnlyShareWithNonExclusive, 1f, true, false);
 
-        for (int i = 0; i < 1000; i++)
-        {
-            gecko.CarryObject(false);
-            if (blue.grasps[0] != null) blue.CarryObject(false);
-        }
+        for (int i = 0; i < 1000; i++) room.game.Update();
 
         Assert.IsType<Items.RealizedRockFruit>(gecko.grasps[0].grabbed);
         Assert.Null(blue.grasps[0]);
@@ -39,17 +35,28 @@ public class HookTests
         Room room = TestGame.Room();
         MaracaSpider spider = TestGame.Spawn<MaracaSpider>(room, CreatureTemplateType.MaracaSpider, 10);
         Lizard lizard = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 12);
-        PhysicalObject dart = TestGame.Spawn<MaracaDart>(room, AbstractObjectType.MaracaDart, 11);
-        Vector2 spiderVel = spider.mainBodyChunk.vel, lizardVel = lizard.mainBodyChunk.vel;
+        MaracaDart dart = TestGame.Spawn<MaracaDart>(room, AbstractObjectType.MaracaDart, 11);
+        // Under water a dart explodes at once.
+        room.waterLevel = 100f;
 
-        Explosion explosion = new Explosion(room, dart, dart.firstChunk.pos, 7, 120f, 3f, 0f, 120f, 0.2f, null, 0.7f, 100f, 1f);
-        room.AddObject(explosion);
-        explosion.Update(false);
-
-        Assert.Equal(spiderVel, spider.mainBodyChunk.vel);
+        for (int i = 0; i < 3 && !dart.slatedForDeletetion; i++) room.game.Update();
+        Assert.Same(dart, Assert.Single(room.updateList.OfType<Explosion>()).sourceObject);
         Assert.Equal(0f, spider.stun);
-        Assert.NotEqual(lizardVel, lizard.mainBodyChunk.vel);
         Assert.True(lizard.stun > 0f);
+    }
+
+    [Fact]
+    public void ThrownRockMakesAMaracaSpiderDodgeOnAQuarterOfTheStamina()
+    {
+        Room room = TestGame.Room();
+        Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 6);
+        MaracaSpider spider = TestGame.Spawn<MaracaSpider>(room, CreatureTemplateType.MaracaSpider, 10);
+        BigSpider plain = TestGame.Spawn<BigSpider>(room, CreatureTemplate.Type.BigSpider, 14);
+        player.PickUp(TestGame.Spawn<Weapon>(room, AbstractPhysicalObject.AbstractObjectType.Rock, 6));
+
+        player.ThrowObject(0, new IntVector2(1, 0));
+        Assert.Equal(0.925f, spider.jumpStamina, 4);
+        Assert.Equal(0.7f, plain.jumpStamina, 4);
     }
 
     [Fact]

@@ -58,24 +58,40 @@ public class MaracaSpiderTests
     }
 
     [Fact]
-    public void SpitShootsADartWhoseFuseEndsInAnExplosion()
+    public void SpiderShootsADartAtASlugcatItSeesThatSticksInItAndExplodes()
     {
-        (Room room, MaracaSpider spider, Lizard lizard) = SpiderAndPrey();
-        spider.AI.spitModule.spitAtCrit = Rep(spider, lizard);
-        spider.charging = 0.1f;
-
-        spider.Spit();
-
-        MaracaDart dart = Assert.Single(room.updateList.OfType<MaracaDart>());
-        Assert.Equal(Custom.DirVec(spider.mainBodyChunk.pos, lizard.mainBodyChunk.pos) * 40f, dart.firstChunk.vel);
-        Assert.Equal(0.3f, spider.charging, 5);
+        Room room = TestGame.Room();
+        MaracaSpider spider = TestGame.Spawn<MaracaSpider>(room, Maraca, 10);
+        Player player = TestGame.Spawn<Player>(room, CreatureTemplate.Type.Slugcat, 14);
+        Lizard lizard = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 16);
+        BigSpiderAI.SpiderSpitModule module = spider.AI.spitModule;
+        void Tick() { room.game.Update(); Assert.InRange(module.ammo, 6, 8); }
+        void Shift(Creature c) { foreach (BodyChunk b in c.bodyChunks) b.HardSetPosition(b.pos + new Vector2(40f, 0f)); }
+        bool StuckIn(Creature c, MaracaDart d) => c.bodyChunks.Any(b => b.pos.DistLess(d.firstChunk.pos, b.rad));
+        for (int i = 0; i < 100 && !room.updateList.OfType<MaracaDart>().Any(); i++) Tick();
+        MaracaDart dart = room.updateList.OfType<MaracaDart>().First();
+        Assert.Same(player.abstractCreature, module.spitAtCrit.representedCreature);
+        Assert.Equal(0.2f, spider.charging, 3);
         Assert.Empty(room.updateList.OfType<BigSpiderSpit>());
 
-        for (int i = 0; i < 70 && !dart.slatedForDeletetion; i++) dart.Update(false);
-        Assert.True(dart.slatedForDeletetion);
+        // Stuck in the slugcat, the dart goes where the slugcat goes: onto the lizard.
+        for (int i = 0; i < 10 && dart.CollisionLayer != 2; i++) Tick();
+        Shift(player);
+        Tick();
+        Assert.True(StuckIn(player, dart));
+        // Once the slugcat is gone the dart is loose; the next frame it falls against the lizard and sticks in it.
+        player.Destroy();
+        Tick();
+        Tick();
+        Shift(lizard);
+        Tick();
+        Assert.True(StuckIn(lizard, dart));
+
+        for (int i = 0; i < 70 && !dart.slatedForDeletetion; i++) Tick();
         Explosion explosion = Assert.Single(room.updateList.OfType<Explosion>());
         Assert.Same(dart, explosion.sourceObject);
         Assert.Same(spider, explosion.killTagHolder);
+        Assert.True(lizard.stun > 0f);
     }
 
     [Fact]
@@ -96,19 +112,14 @@ public class MaracaSpiderTests
     }
 
     [Fact]
-    public void SpitModuleKeepsAmmoBetweenSixAndEightAndDropsSpiderTargets()
+    public void SpitModuleDropsASpiderTarget()
     {
-        (Room room, MaracaSpider spider, _) = SpiderAndPrey();
+        Room room = TestGame.Room();
+        MaracaSpider spider = TestGame.Spawn<MaracaSpider>(room, Maraca, 10);
         BigSpiderAI.SpiderSpitModule module = spider.AI.spitModule;
-        for (int i = 0; i < 6; i++)
-        {
-            module.SpiderHasSpit();
-            module.Update();
-            Assert.InRange(module.ammo, 6, 8);
-        }
-
         module.spitAtCrit = Rep(spider, TestGame.Spawn<BigSpider>(room, CreatureTemplate.Type.SpitterSpider, 30));
-        module.Update();
+
+        room.game.Update();
         Assert.Null(module.spitAtCrit);
     }
 
@@ -119,12 +130,11 @@ public class MaracaSpiderTests
         BigSpiderAI ai = spider.AI;
         ai.stayAway = true;
 
-        ai.Update();
+        room.game.Update();
         Assert.False(ai.stayAway);
         Assert.Equal(0f, ai.ShyFromLight);
-        spider.Update(false);
         Assert.Equal(0.0004f, spider.lastJumpChance);
-        ai.ReactToNoise(new NoiseTracker.TheorizedSource(), new Noise.InGameNoise(spider.mainBodyChunk.pos, 500f, null, 1f));
+        room.InGameNoise(new Noise.InGameNoise(spider.mainBodyChunk.pos + new Vector2(100f, 0f), 500f, null, 1f));
         Assert.Equal(2, ai.noiseRectionDelay);
     }
 

@@ -94,12 +94,25 @@ public class Tracker : AIModule
         public Tracker parent;
         public AbstractCreature representedCreature;
         public bool VisualContact;
+        public RelationshipTracker.DynamicRelationship dynamicRelationship;
         public CreatureRepresentation(Tracker parent, AbstractCreature representedCreature) { this.parent = parent; this.representedCreature = representedCreature; }
         public WorldCoordinate BestGuessForPosition() => representedCreature.pos;
     }
 
     public List<CreatureRepresentation> creatures = new List<CreatureRepresentation>();
     public Tracker(ArtificialIntelligence AI) : base(AI) { }
+
+    /// <summary>Each creature in the room that the AI has visual contact with is seen: its representation is made or refreshed.</summary>
+    public override void Update()
+    {
+        for (int i = 0; i < creatures.Count; i++) creatures[i].VisualContact = false;
+        Room room = AI.creature.realizedCreature?.room;
+        for (int i = 0; room != null && i < room.abstractRoom.creatures.Count; i++)
+        {
+            Creature c = room.abstractRoom.creatures[i].realizedCreature;
+            if (c != null && c != AI.creature.realizedCreature && AI.VisualContact(c.mainBodyChunk.pos, 0f)) RepresentationForCreature(c.abstractCreature, true).VisualContact = true;
+        }
+    }
 
     public CreatureRepresentation RepresentationForCreature(AbstractCreature crit, bool addIfMissing)
     {
@@ -121,11 +134,27 @@ public class RelationshipTracker : AIModule
         public DynamicRelationship(RelationshipTracker rt, Tracker.CreatureRepresentation trackerRep, CreatureTemplate.Relationship initialRelationship) { this.rt = rt; this.trackerRep = trackerRep; currentRelationship = initialRelationship; }
     }
     public RelationshipTracker(ArtificialIntelligence AI) : base(AI) { }
+
+    /// <summary>Asks the AI how it stands to each tracked creature and keeps the answer as the relationship it acts on.</summary>
+    public override void Update()
+    {
+        for (int i = 0; i < AI.tracker.creatures.Count; i++)
+        {
+            Tracker.CreatureRepresentation rep = AI.tracker.creatures[i];
+            rep.dynamicRelationship ??= new DynamicRelationship(this, rep, AI.creature.creatureTemplate.CreatureRelationship(rep.representedCreature.creatureTemplate));
+            rep.dynamicRelationship.currentRelationship = ((IUseARelationshipTracker)AI).UpdateDynamicRelationship(rep.dynamicRelationship);
+        }
+    }
 }
 
 public interface IUseARelationshipTracker
 {
     CreatureTemplate.Relationship UpdateDynamicRelationship(RelationshipTracker.DynamicRelationship dRelation);
+}
+
+public interface IReactToNoises
+{
+    void ReactToNoise(NoiseTracker.TheorizedSource source, Noise.InGameNoise noise);
 }
 
 public interface IUseItemTracker
@@ -206,6 +235,19 @@ public class FriendTracker : AIModule
 {
     public SocialEventRecognizer.OwnedItemOnGround giftOfferedToMe;
     public FriendTracker(ArtificialIntelligence AI) : base(AI) { }
+
+    /// <summary>An item lying where a player put it down is offered while the AI sees that player; the offered item taken up is a gift received.</summary>
+    public override void Update()
+    {
+        SocialEventRecognizer social = AI.creature.realizedCreature?.room?.socialEventRecognizer;
+        for (int i = 0; social != null && i < social.ownedItemsOnGround.Count; i++)
+        {
+            SocialEventRecognizer.OwnedItemOnGround owned = social.ownedItemsOnGround[i];
+            Tracker.CreatureRepresentation rep = AI.tracker.RepresentationForCreature(owned.owner.abstractCreature, false);
+            if (rep != null && rep.VisualContact && owned.item.grabbedBy.Count == 0) ItemOffered(rep, owned.item);
+        }
+        if (giftOfferedToMe != null && giftOfferedToMe.item.grabbedBy.Exists(g => g.grabber == AI.creature.realizedCreature)) (AI as LizardAI)?.GiftRecieved(giftOfferedToMe);
+    }
 
     public void ItemOffered(Tracker.CreatureRepresentation subjectRep, PhysicalObject involvedItem) => MonoMod.RuntimeDetour.HookEndpoint<On.FriendTracker.orig_ItemOffered>.Chain(this, subjectRep, involvedItem);
     /// <summary>Only a creature (food) offered is taken as a gift.</summary>

@@ -53,6 +53,7 @@ public class AbstractCreature : AbstractPhysicalObject
         if (realizedCreature == null || room == null) return;
         realizedCreature.PlaceInRoom(room);
         abstractAI?.RealAI?.NewRoom(room);
+        abstractAI?.RealAI?.NewArea(false);
     }
 
     public bool WantToStayInDenUntilEndOfCycle() => false;

@@ -114,7 +114,7 @@ public class BigSpiderSpit : UpdatableAndDeletable
     public override void Update(bool eu) { pos += vel; if (room.GetTile(pos).Solid) Destroy(); }
 }
 
-public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
+public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker, IReactToNoises
 {
     public class SpiderSpitModule : AIModule
     {
@@ -129,7 +129,7 @@ public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
         public bool CanSpit() => HookEndpoint<On.BigSpiderAI.SpiderSpitModule.orig_CanSpit>.Chain(this);
         private bool orig_CanSpit() => ammo > 0 && spitAtCrit != null && bug.Consious;
 
-        /// <summary>Takes the tracked creature it most wants to spit at, and regains ammo slowly.</summary>
+        /// <summary>Takes the tracked creature it most wants to spit at, regains ammo slowly, and starts a spit when it can spit at its target.</summary>
         public override void Update() => HookEndpoint<On.BigSpiderAI.SpiderSpitModule.orig_Update>.Chain(this);
         private void orig_Update()
         {
@@ -137,6 +137,7 @@ public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
             if (ammo < 4 && UnityEngine.Random.value < 0.01f) ammo++;
             Tracker.CreatureRepresentation prey = ((BigSpiderAI)AI).preyTracker.MostAttractivePrey;
             if (prey != null) spitAtCrit = prey;
+            if (CanSpit() && randomCritSpitDelay < 1) bug.TryInitiateSpit();
         }
 
         /// <summary>How good a spot is to spit from: nearer to the target is better, and a spitter likes some distance.</summary>
@@ -165,6 +166,7 @@ public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
     {
         bug = creature.realizedCreature as BigSpider;
         AddModule(new Tracker(this));
+        AddModule(new RelationshipTracker(this));
         AddModule(preyTracker = new PreyTracker(this, 5, 1f, 10f, 70f, 0.5f));
         AddModule(noiseTracker = new NoiseTracker(this));
         if (bug.spitter) AddModule(spitModule = new SpiderSpitModule(this));
@@ -174,7 +176,7 @@ public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
     public float ShyFromLight => HookEndpoint<On.BigSpiderAI.orig_get_ShyFromLight>.Chain(this);
     private float orig_get_ShyFromLight() => 0.5f + 0.5f * Mathf.Sin(shyLightCycle);
 
-    /// <summary>Picks prey among tracked creatures other than big spiders, listens, and a spitter keeps away from its prey.</summary>
+    /// <summary>Picks prey among tracked creatures other than big spiders by the relationship it acts on, listens, and a spitter keeps away from its prey.</summary>
     public override void Update() => HookEndpoint<On.BigSpiderAI.orig_Update>.Chain(this);
     private void orig_Update()
     {
@@ -192,7 +194,7 @@ public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
             {
                 continue;
             }
-            if (creature.creatureTemplate.CreatureRelationship(rep.representedCreature.creatureTemplate).type == CreatureTemplate.Relationship.Type.Eats)
+            if (rep.dynamicRelationship.currentRelationship.type == CreatureTemplate.Relationship.Type.Eats)
             {
                 preyTracker.prey.Add(rep);
             }
@@ -201,10 +203,6 @@ public class BigSpiderAI : ArtificialIntelligence, IUseARelationshipTracker
         if (bug.spitter)
         {
             stayAway = preyTracker.MostAttractivePrey != null;
-            if (spitModule.CanSpit() && spitModule.randomCritSpitDelay < 1)
-            {
-                bug.TryInitiateSpit();
-            }
         }
     }
 

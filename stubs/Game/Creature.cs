@@ -44,12 +44,14 @@ public abstract class Creature : PhysicalObject
             this.shareability = shareability; this.dominance = dominance; this.pacifying = pacifying;
         }
 
+        /// <summary>Lets go; what a player lets go of lies on the ground as that player's.</summary>
         public void Release()
         {
             if (discontinued) return;
             discontinued = true;
             grabbed.grabbedBy.Remove(this);
             if (grabber.grasps[graspUsed] == this) grabber.grasps[graspUsed] = null;
+            if (grabber is Player) grabbed.room?.socialEventRecognizer.ownedItemsOnGround.Add(new SocialEventRecognizer.OwnedItemOnGround(grabbed, grabber));
             AbstractPhysicalObject a = grabber.abstractPhysicalObject, b = grabbed.abstractPhysicalObject;
             for (int i = a.stuckObjects.Count - 1; i >= 0; i--)
                 if (a.stuckObjects[i] is AbstractPhysicalObject.CreatureGripStick s && s.B == b && s.grasp == graspUsed) s.Deactivate();
@@ -69,6 +71,7 @@ public abstract class Creature : PhysicalObject
     protected Creature(AbstractCreature abstractCreature, World world) : base(abstractCreature)
     {
         grasps = new Grasp[Math.Max(1, abstractCreature.creatureTemplate.grasps)];
+        collisionLayer = 1;
     }
 
     public AbstractCreature abstractCreature => abstractPhysicalObject as AbstractCreature;
@@ -78,10 +81,12 @@ public abstract class Creature : PhysicalObject
     public bool Consious => !dead && stun <= 0;
     public ArtificialIntelligence AI => abstractCreature.abstractAI?.RealAI;
 
+    /// <summary>The abstract creature stands on the body's tile; stun, deafness and blindness wear off, and held objects go along.</summary>
     public override void Update(bool eu) => HookEndpoint<On.Creature.orig_Update>.Chain(this, eu);
     private void orig_Update(bool eu)
     {
         base.Update(eu);
+        if (room != null) abstractCreature.pos = room.GetWorldCoordinate(mainBodyChunk.pos);
         if (stun > 0) stun--;
         if (deaf > 0) deaf--;
         if (blind > 0) blind--;
@@ -201,6 +206,7 @@ public class Weapon : PhysicalObject, IDrawable
         if (room.GetTile(end).Solid) { HitWall(); ChangeMode(Mode.Free); }
     }
 
+    /// <summary>Leaves the hand flying in the throw direction; each big spider ahead of it sees the weapon flying at it.</summary>
     public virtual void Thrown(Creature thrownBy, Vector2 thrownPos, Vector2? firstFrameTraceFromPos, IntVector2 throwDir, float frc, bool eu)
     {
         this.thrownBy = thrownBy;
@@ -208,6 +214,8 @@ public class Weapon : PhysicalObject, IDrawable
         firstChunk.HardSetPosition(thrownPos);
         firstChunk.vel = new Vector2(throwDir.x, throwDir.y) * 40f * frc;
         ChangeMode(Mode.Thrown);
+        for (int i = 0; i < room.abstractRoom.creatures.Count; i++)
+            if (room.abstractRoom.creatures[i].realizedCreature is BigSpider spider && Vector2.Dot(firstChunk.vel, spider.mainBodyChunk.pos - thrownPos) > 0f) spider.FlyingWeapon(this);
     }
 
     public virtual bool HitSomething(SharedPhysics.CollisionResult result, bool eu)

@@ -140,6 +140,8 @@ public class RainWorldGame
     {
         clock++;
         world.rainCycle.timer++;
+        for (int i = 0; i < world.abstractRooms.Count; i++)
+            for (int j = 0; j < world.abstractRooms[i].creatures.Count; j++) world.abstractRooms[i].creatures[j].abstractAI?.Update(1);
         for (int i = 0; i < world.abstractRooms.Count; i++) world.abstractRooms[i].realizedRoom?.Update();
         for (int i = 0; i < cameras.Length; i++) cameras[i].Update();
         manager.musicPlayer?.Update();

@@ -302,27 +302,26 @@ public static class SharedPhysics
         }
     }
 
-    /// <summary>The nearest body chunk that the segment from pos to goalPos passes through, outside the exempt object.</summary>
+    /// <summary>The nearest body chunk on the collision layer that the segment from pos to goalPos passes through, outside the exempt object.</summary>
     public static CollisionResult TraceProjectileAgainstBodyChunks(object projTracer, Room room, Vector2 pos, ref Vector2 goalPos, float rad, int collisionLayer, PhysicalObject exemptObject, bool hitAppendages)
     {
         CollisionResult best = default;
         float bestDist = float.MaxValue;
-        for (int layer = 0; layer < room.physicalObjects.Length; layer++)
-            foreach (PhysicalObject obj in room.physicalObjects[layer])
+        foreach (PhysicalObject obj in room.physicalObjects[collisionLayer])
+        {
+            if (obj == exemptObject || obj == projTracer) continue;
+            foreach (BodyChunk c in obj.bodyChunks)
             {
-                if (obj == exemptObject || obj == projTracer) continue;
-                foreach (BodyChunk c in obj.bodyChunks)
+                Vector2 seg = goalPos - pos;
+                float t = seg.sqrMagnitude < 0.0001f ? 0f : Mathf.Clamp01(Vector2.Dot(c.pos - pos, seg) / seg.sqrMagnitude);
+                Vector2 closest = pos + seg * t;
+                if (Vector2.Distance(closest, c.pos) < c.rad + rad && Vector2.Distance(pos, closest) < bestDist)
                 {
-                    Vector2 seg = goalPos - pos;
-                    float t = seg.sqrMagnitude < 0.0001f ? 0f : Mathf.Clamp01(Vector2.Dot(c.pos - pos, seg) / seg.sqrMagnitude);
-                    Vector2 closest = pos + seg * t;
-                    if (Vector2.Distance(closest, c.pos) < c.rad + rad && Vector2.Distance(pos, closest) < bestDist)
-                    {
-                        bestDist = Vector2.Distance(pos, closest);
-                        best = new CollisionResult(obj, c, null, true, closest);
-                    }
+                    bestDist = Vector2.Distance(pos, closest);
+                    best = new CollisionResult(obj, c, null, true, closest);
                 }
             }
+        }
         if (best.hitSomething) goalPos = best.collisionPoint;
         return best;
     }

@@ -90,12 +90,15 @@ public class Lizard : Creature
 
     public override void InitiateGraphicsModule() { graphicsModule ??= new LizardGraphics(this); }
 
+    /// <summary>The AI thinks, then a lizard with its legs on the floor walks straight toward its destination tile.</summary>
     public override void Update(bool eu)
     {
         lastJawOpen = JawOpen;
         base.Update(eu);
         if (dead || room == null) return;
         AI?.Update();
+        WorldCoordinate destination = abstractCreature.abstractAI.destination;
+        if (LegsGripping > 0 && destination.room == abstractCreature.pos.room && destination.x != abstractCreature.pos.x) mainBodyChunk.vel.x = Mathf.Sign(destination.x - abstractCreature.pos.x) * lizardParams.baseSpeed;
         timeInAnimation++;
         if (loungeDelay > 0) loungeDelay--;
         if (bubble > 0) bubble--;

@@ -55,6 +55,7 @@ public class LizardAI : ArtificialIntelligence, IUseARelationshipTracker
     public LizardAI(AbstractCreature creature, World world) : base(creature, world)
     {
         AddModule(new Tracker(this));
+        AddModule(new RelationshipTracker(this));
         AddModule(preyTracker = new PreyTracker(this, 5, 1f, 5f, 150f, 0.05f));
         AddModule(noiseTracker = new NoiseTracker(this));
         AddModule(stuckTracker = new StuckTracker(this));

@@ -96,6 +96,17 @@ public class Room
             o.Update(false);
             if (o is PhysicalObject p && !o.slatedForDeletetion) p.TerrainMovement();
         }
+        for (int l = 0; l < physicalObjects.Length; l++)
+            for (int a = 0; a < physicalObjects[l].Count; a++)
+                for (int b = a + 1; b < physicalObjects[l].Count; b++) Collide(physicalObjects[l][a], physicalObjects[l][b]);
+    }
+
+    /// <summary>Two objects on one layer whose body chunks overlap: each is told, with its own chunk first.</summary>
+    void Collide(PhysicalObject a, PhysicalObject b)
+    {
+        for (int i = 0; i < a.bodyChunks.Length; i++)
+            for (int j = 0; j < b.bodyChunks.Length; j++)
+                if (Custom.DistLess(a.bodyChunks[i].pos, b.bodyChunks[j].pos, a.bodyChunks[i].rad + b.bodyChunks[j].rad)) { a.Collide(b, i, j); b.Collide(a, j, i); }
     }
 
     public void Loaded() => HookEndpoint<On.Room.orig_Loaded>.Chain(this);
@@ -141,7 +152,14 @@ public class Room
         return new RectSoundEmitter(rect, vol, pitch);
     }
 
-    public void InGameNoise(Noise.InGameNoise noise) => game?.noiseLog.Add(noise);
+    /// <summary>A noise in the room: each creature whose AI reacts to noises and that is within the noise's strength hears it.</summary>
+    public void InGameNoise(Noise.InGameNoise noise)
+    {
+        game?.noiseLog.Add(noise);
+        for (int i = 0; i < abstractRoom.creatures.Count; i++)
+            if (abstractRoom.creatures[i].abstractAI?.RealAI is IReactToNoises ai && abstractRoom.creatures[i].realizedCreature is Creature c && Custom.DistLess(c.mainBodyChunk.pos, noise.pos, noise.strength))
+                ai.ReactToNoise(new NoiseTracker.TheorizedSource { pos = noise.pos }, noise);
+    }
 }
 
 public class ShelterDoor
