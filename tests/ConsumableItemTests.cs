@@ -84,7 +84,8 @@ public class ConsumableItemTests
         for (int f = 0; f < 300; f++)
         {
             room.game.Update();
-            Assert.True(crystal.firstChunk.pos.DistLess(crystalPos, 50f), crystal.firstChunk.pos.ToString());
+            // The stalk's coil sways it up to about 76 units, by the shared random stream; fallen, it would lie 105 below.
+            Assert.True(crystal.firstChunk.pos.DistLess(crystalPos, 90f), crystal.firstChunk.pos.ToString());
             Assert.True(fruit.firstChunk.pos.DistLess(fruitPos, 5f), fruit.firstChunk.pos.ToString());
         }
         Assert.All(items, i => Assert.False(i.isConsumed));

@@ -57,6 +57,7 @@ public class AbstractCreature : AbstractPhysicalObject
         if (realizedCreature == null || room == null) return;
         realizedCreature.PlaceInRoom(room);
         abstractAI?.RealAI?.NewRoom(room);
+        abstractAI?.RealAI?.NewArea(false);
         // What it carries enters the room with it, held in the grasp its grip names.
         for (int i = 0; i < stuckObjects.Count; i++)
             if (stuckObjects[i] is CreatureGripStick s && s.A == this && s.B.realizedObject == null)
