@@ -35,6 +35,9 @@ public class MaracaSpiderTests
         Assert.Equal(CreatureTemplate.Relationship.Type.Ignores, Rel(Maraca, CreatureTemplate.Type.BigSpider).type);
         Assert.Equal(CreatureTemplate.Relationship.Type.Ignores, Rel(CreatureTemplate.Type.BigSpider, Maraca).type);
         Assert.Equal((CreatureTemplate.Relationship.Type.Afraid, 0.5f), (Rel(CreatureTemplateType.Gecko, Maraca).type, Rel(CreatureTemplateType.Gecko, Maraca).intensity));
+        Assert.Equal((CreatureTemplate.Relationship.Type.Eats, 0.4f), (Rel(Maraca, CreatureTemplate.Type.PinkLizard).type, Rel(Maraca, CreatureTemplate.Type.PinkLizard).intensity));
+        Assert.Equal((CreatureTemplate.Relationship.Type.Afraid, 0.1f), (Rel(CreatureTemplate.Type.PinkLizard, Maraca).type, Rel(CreatureTemplate.Type.PinkLizard, Maraca).intensity));
+        Assert.Equal((CreatureTemplate.Relationship.Type.Eats, 0.6f), (Rel(Maraca, CreatureTemplate.Type.BlueLizard).type, Rel(Maraca, CreatureTemplate.Type.BlueLizard).intensity));
     }
 
     [Fact]

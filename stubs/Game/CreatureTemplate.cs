@@ -161,17 +161,26 @@ public static class StaticWorld
         return i >= 0 && i < creatureTemplates.Length ? creatureTemplates[i] : null;
     }
 
+    static readonly HashSet<(int, int)> namedPairs = new HashSet<(int, int)>();
+
+    /// <summary>Sets the relationship from a, and the templates descended from it now, to b and those descended from b; a pair named in its own call keeps its value.</summary>
     public static void EstablishRelationship(CreatureTemplate.Type a, CreatureTemplate.Type b, CreatureTemplate.Relationship relationship)
     {
-        CreatureTemplate t = GetCreatureTemplate(a);
-        if (t != null && b.Index >= 0) t.relationships[b.Index] = relationship;
+        namedPairs.Add((a.Index, b.Index));
+        foreach (CreatureTemplate t in creatureTemplates)
+            foreach (CreatureTemplate other in creatureTemplates)
+                if (t != null && other != null && DescendsFrom(t, a) && DescendsFrom(other, b) && (t.type == a && other.type == b || !namedPairs.Contains((t.type.Index, other.type.Index))))
+                    t.relationships[other.type.Index] = relationship;
     }
+
+    static bool DescendsFrom(CreatureTemplate t, CreatureTemplate.Type type) => t.type == type || t.ancestor != null && DescendsFrom(t.ancestor, type);
 
     /// <summary>One template per registered type: lizards through their breed table, the rest plain.</summary>
     public static void InitStaticWorld() => HookEndpoint<On.StaticWorld.orig_InitStaticWorld>.Chain();
     private static void orig_InitStaticWorld()
     {
         List<string> names = CreatureTemplate.Type.values.entries;
+        namedPairs.Clear();
         creatureTemplates = new CreatureTemplate[names.Count];
         CreatureTemplate.Relationship ignore = new CreatureTemplate.Relationship(CreatureTemplate.Relationship.Type.Ignores, 0f);
         CreatureTemplate ground = new CreatureTemplate(CreatureTemplate.Type.StandardGroundCreature, null, null, null, ignore);
