@@ -168,9 +168,12 @@ public static class StaticWorld
     {
         namedPairs.Add((a.Index, b.Index));
         foreach (CreatureTemplate t in creatureTemplates)
+        {
+            if (t == null || !DescendsFrom(t, a)) continue;
             foreach (CreatureTemplate other in creatureTemplates)
-                if (t != null && other != null && DescendsFrom(t, a) && DescendsFrom(other, b) && (t.type == a && other.type == b || !namedPairs.Contains((t.type.Index, other.type.Index))))
+                if (other != null && DescendsFrom(other, b) && (t.type == a && other.type == b || !namedPairs.Contains((t.type.Index, other.type.Index))))
                     t.relationships[other.type.Index] = relationship;
+        }
     }
 
     static bool DescendsFrom(CreatureTemplate t, CreatureTemplate.Type type) => t.type == type || t.ancestor != null && DescendsFrom(t.ancestor, type);
