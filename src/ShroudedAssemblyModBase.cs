@@ -116,10 +116,10 @@ internal sealed class ShroudedAssemblyModBase : BaseUnityPlugin
                         MultiplayerUnlocks.CreatureUnlockList.Remove(SandboxUnlockID.Gecko);
                     if(MultiplayerUnlocks.CreatureUnlockList.Contains(SandboxUnlockID.BabyCroaker))
                         MultiplayerUnlocks.CreatureUnlockList.Remove(SandboxUnlockID.BabyCroaker);
-                    if(MultiplayerUnlocks.CreatureUnlockList.Contains(Items.SandboxUnlockID.PureCrystal))
-                        MultiplayerUnlocks.CreatureUnlockList.Remove(Items.SandboxUnlockID.PureCrystal);
-                    if(MultiplayerUnlocks.CreatureUnlockList.Contains(Items.SandboxUnlockID.RockFruit))
-                        MultiplayerUnlocks.CreatureUnlockList.Remove(Items.SandboxUnlockID.RockFruit);
+                    if(MultiplayerUnlocks.ItemUnlockList.Contains(Items.SandboxUnlockID.PureCrystal))
+                        MultiplayerUnlocks.ItemUnlockList.Remove(Items.SandboxUnlockID.PureCrystal);
+                    if(MultiplayerUnlocks.ItemUnlockList.Contains(Items.SandboxUnlockID.RockFruit))
+                        MultiplayerUnlocks.ItemUnlockList.Remove(Items.SandboxUnlockID.RockFruit);
                     CreatureTemplateType.UnregisterValues();
                     SandboxUnlockID.UnregisterValues();
                     LizardBehavior.UnregisterValues();

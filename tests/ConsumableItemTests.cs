@@ -95,6 +95,16 @@ public class ConsumableItemTests
         Vector2 root = Root(room.updateList.OfType<PureCrystalStalk>().Single());
         Room shared = PlacedRoom(-1, (PlacedObjectType.PureCrystalPlant, crystalPos), (PlacedObjectType.PureCrystalPlant, new Vector2(root.x - 60f, 250f)), (PlacedObjectType.PureCrystalPlant, new Vector2(root.x + 60f, 250f)));
         Assert.Equal(new[] { root, root, root }, shared.updateList.OfType<PureCrystalStalk>().Select(Root));
+
+        // Above a column with no floor down to the room's bottom, the stalk finds no ground and is dropped.
+        Room pit = GameHost.BuildRoom(TestGame.Start(), "SU_A01", beforeLoad: r =>
+        {
+            r.Tiles[10, 0].Solid = r.Tiles[10, 1].Solid = false;
+            r.roomSettings.placedObjects.Add(new PlacedObject(PlacedObjectType.PureCrystalPlant, null) { pos = r.MiddleOfTile(10, 10) });
+        });
+        Assert.Single(pit.updateList.OfType<PureCrystalStalk>());
+        Frames(pit, 2);
+        Assert.Empty(pit.updateList.OfType<PureCrystalStalk>());
     }
 
     [Fact]

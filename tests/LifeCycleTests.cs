@@ -75,15 +75,17 @@ public class ModsDisabledTests
     public void DisablingTheModRemovesItsUnlocksAndEnumsAndClearsItsState()
     {
         RainWorld rainWorld = TestGame.Start();
-        MultiplayerUnlocks.SandboxUnlockID unlock = SandboxUnlockID.Gecko;
+        MultiplayerUnlocks.SandboxUnlockID unlock = SandboxUnlockID.Gecko, itemUnlock = Items.SandboxUnlockID.PureCrystal;
         Items.PureCrystalFisob fisob = new Items.PureCrystalFisob();
 
         rainWorld.OnModsDisabled(new[] { new ModManager.Mod { id = "some.other.mod" } });
         Assert.Contains(unlock, MultiplayerUnlocks.CreatureUnlockList);
+        Assert.Contains(itemUnlock, MultiplayerUnlocks.ItemUnlockList);
         Assert.NotNull(CreatureTemplateType.Gecko);
 
         rainWorld.OnModsDisabled(new[] { TestGame.Mod });
         Assert.DoesNotContain(unlock, MultiplayerUnlocks.CreatureUnlockList);
+        Assert.DoesNotContain(itemUnlock, MultiplayerUnlocks.ItemUnlockList);
         Assert.Null(CreatureTemplateType.Gecko);
         Assert.DoesNotContain("MaracaSpider", CreatureTemplate.Type.values.entries);
         Assert.DoesNotContain("HuntItem", LizardAI.Behavior.values.entries);

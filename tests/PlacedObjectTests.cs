@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using DevInterface;
 using RWCustom;
@@ -202,15 +203,23 @@ public class PlacedObjectTests
         FloatRectData area = Assert.IsType<FloatRectData>(new PlacedObject(Area, null).data);
         (water._force, water._panelPos, water.handlePos) = (0.25f, new Vector2(3f, -4.5f), new Vector2(60f, 20f));
         (coil._invert, coil._panelPos, coil.handlePos) = (true, new Vector2(-7f, 9.5f), new Vector2(20f, 80f));
-        (hcc._waveType, hcc._frequency, hcc._panelPos, hcc.handlePos) = (HeatingCoilController.WaveType.PerlinWind, 7, new Vector2(1f, 2f), new Vector2(-30f, 10f));
+        (hcc._waveType, hcc._frequency, hcc._panelPos, hcc.handlePos) = (HeatingCoilController.WaveType.PerlinWind, 7, new Vector2(1f, 2.5f), new Vector2(-30f, 10f));
         area._handlePos = new Vector2(-30f, 20.5f);
-        foreach (PlacedObject.Data data in new PlacedObject.Data[] { water, coil, hcc, area })
+        // Saved where the machine's locale writes a decimal comma, they still read back.
+        CultureInfo machine = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        (comma.NumberFormat.NumberDecimalSeparator, comma.NumberFormat.NumberGroupSeparator) = (",", ".");
+        CultureInfo.CurrentCulture = comma;
+        try
         {
-            data.unrecognizedAttributes = new[] { "extra" };
-            PlacedObject.Data copy = new PlacedObject(data.owner.type, null).data;
-            copy.FromString(data.ToString());
-            Assert.Equal(data.ToString(), copy.ToString());
+            foreach (PlacedObject.Data data in new PlacedObject.Data[] { water, coil, hcc, area })
+            {
+                data.unrecognizedAttributes = new[] { "extra" };
+                PlacedObject.Data copy = new PlacedObject(data.owner.type, null).data;
+                copy.FromString(data.ToString());
+                Assert.Equal(data.ToString(), copy.ToString());
+            }
         }
+        finally { CultureInfo.CurrentCulture = machine; }
     }
 
     [Fact]

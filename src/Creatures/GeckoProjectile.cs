@@ -20,8 +20,8 @@ internal sealed class GeckoProjectile : UpdatableAndDeletable
 
     public GeckoProjectile(Vector2 pos, Vector2 vel, Lizard lizard)
     {
-        // Starts one step ahead so the first trace covers a full segment.
-        _position = pos + vel;
+        // Starts at the launch point; the first update moves it one step and traces that segment.
+        _position = pos;
         _lastPostion = pos;
         _velocity = vel;
         _lizard = lizard;

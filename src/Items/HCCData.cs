@@ -39,7 +39,7 @@ namespace ShroudedAssembly.Items
         {
             // BaseSaveString supplies the two handle fields, so this writes the same six-field
             // order FromString reads.
-            return SaveUtils.AppendUnrecognizedStringAttrs(string.Format(
+            return SaveUtils.AppendUnrecognizedStringAttrs(string.Format(CultureInfo.InvariantCulture,
                 "{0}~{1}~{2}~{3}~{4}",
                 BaseSaveString(),
                 _waveType,

@@ -38,6 +38,6 @@ internal sealed class HeatingCoilData : PlacedObject.GridRectObjectData
         // The first two fields must stay whatever BaseSaveString writes, because FromString reads
         // them back as the handle position.
         return SaveUtils.AppendUnrecognizedStringAttrs(
-            $"{BaseSaveString()}~{(_invert ? 1 : 0)}~{_panelPos.x}~{_panelPos.y}", "~", unrecognizedAttributes);
+            FormattableString.Invariant($"{BaseSaveString()}~{(_invert ? 1 : 0)}~{_panelPos.x}~{_panelPos.y}"), "~", unrecognizedAttributes);
     }
 }

@@ -131,7 +131,7 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
         else
         {
             coilTriangles.alpha = Mathf.Max(coilTriangles.alpha - _chv, 0f);
-            fSprite.alpha = Mathf.Max(coilTriangles.alpha - _chv, 0f);
+            fSprite.alpha = Mathf.Max(fSprite.alpha - _chv, 0f);
         }
 
         // With effective power p in 0..1, sideOffset runs -5..5 and endOffset -10..30. At p = 1
@@ -173,8 +173,8 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
             coilTriangles.MoveVertice(7, new Vector2(FRect.right + sideOffset, FRect.bottom - endOffset) - camPos);
         }
 
-        fSprite.x = FRect.Center.x - rCam.pos.x;
-        fSprite.y = FRect.Center.y - rCam.pos.y;
+        fSprite.x = FRect.Center.x - camPos.x;
+        fSprite.y = FRect.Center.y - camPos.y;
         // The distortion sprite overhangs the coil by 5 px on each side.
         fSprite.width = Mathf.Abs(FRect.left - FRect.right) + 10f;
         fSprite.height = Mathf.Abs(FRect.top - FRect.bottom) + 10f;

@@ -72,7 +72,7 @@ namespace ShroudedAssembly.Items
                     _effectSprite.color = _effectSprite.color.CloneWithNewAlpha(_effectSprite.color.a / (playersCount * 2));
                 }
             }
-            else if (_player?.slatedForDeletetion is null or true)
+            else if (_effectSprite != null && _player?.slatedForDeletetion is null or true)
             {
                 _effectSprite.isVisible = false;
                 _effectSprite.RemoveFromContainer();

@@ -33,7 +33,7 @@ public sealed class InvGulchHUD
             // exists.
             if(_player?.slatedForDeletetion == false && _effectSprite == null)
             {
-                _effectSprite = new FSprite("Futile_White")
+                _effectSprite = new FSprite("FULCHBESTPLAYEDONXBOX")
                 {
                     anchorX = 0.5f,
                     anchorY = 0.5f
@@ -48,9 +48,9 @@ public sealed class InvGulchHUD
             _effectSprite.scaleY = 0.9625f;
             _effectSprite.isVisible = true;
         }
-        else
+        else if(_effectSprite != null)
         {
-            // Throws if Update runs again after deletion, since the sprite is then null.
+            // A second Update after deletion finds the sprite already gone and does nothing.
             _effectSprite.isVisible = false;
             _effectSprite.RemoveFromContainer();
             _effectSprite = null;

@@ -70,11 +70,14 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
         var startX = tilePosition.x;
 
         // Scans straight down from the fruit's tile to the first solid tile; if the column reaches
-        // row 0 without one, the position stays unset and the stalk is never built.
+        // row 0 without one, the length keeps its -1 mark and Update removes the stalk.
+        var grounded = false;
         for (var y = tilePosition.y; y >= 0; y--)
         {
             if (!room.GetTile(startX, y).Solid)
                 continue;
+
+            grounded = true;
 
             var anchored = false;
 
@@ -136,7 +139,8 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
 
         // The stalk is 10% longer than the vertical gap, plus 30 units of slack; a gap of 100
         // gives 140.
-        _stalkLength = (Mathf.Abs(_stuckPos.y - fruitPos.y) * 1.1f) + 30f;
+        if (grounded)
+            _stalkLength = (Mathf.Abs(_stuckPos.y - fruitPos.y) * 1.1f) + 30f;
         _baseDirVec = RWCustom.Custom.DirVec(_stuckPos, fruitPos);
 
         // There is one segment per 8 units of length, with at least one. A stalk of length 140

@@ -30,6 +30,6 @@ internal sealed class UpstreamWaterData : PlacedObject.GridRectObjectData
 	{
 		// BaseSaveString writes the handle, so force and panel position follow in the same order
 		// FromString reads them.
-		return SaveUtils.AppendUnrecognizedStringAttrs($"{BaseSaveString()}~{_force}~{_panelPos.x}~{_panelPos.y}", "~", unrecognizedAttributes);
+		return SaveUtils.AppendUnrecognizedStringAttrs(string.Format(CultureInfo.InvariantCulture, "{0}~{1}~{2}~{3}", BaseSaveString(), _force, _panelPos.x, _panelPos.y), "~", unrecognizedAttributes);
 	}
 }

@@ -44,7 +44,7 @@ namespace Fisobs.Sandbox
 
     public static class Hooks { }
 
-    /// <summary>Adds each handler's unlocks to the game's list and spawns its entities when a sandbox places them.</summary>
+    /// <summary>Adds each handler's unlocks to the game's creature or item list and spawns its entities when a sandbox places them.</summary>
     public sealed class SandboxRegistry : Registry
     {
         public static SandboxRegistry Instance { get; } = new SandboxRegistry();
@@ -54,8 +54,9 @@ namespace Fisobs.Sandbox
         {
             if (!(entry is ISandboxHandler h)) return;
             handlers.Add(h);
+            List<MultiplayerUnlocks.SandboxUnlockID> list = h.Type.CritType != null ? MultiplayerUnlocks.CreatureUnlockList : MultiplayerUnlocks.ItemUnlockList;
             foreach (SandboxUnlock u in h.SandboxUnlocks)
-                if (!MultiplayerUnlocks.CreatureUnlockList.Contains(u.Type)) MultiplayerUnlocks.CreatureUnlockList.Add(u.Type);
+                if (!list.Contains(u.Type)) list.Add(u.Type);
         }
 
         protected override void Initialize() => On.SandboxGameSession.SpawnEntity += SpawnEntity;
