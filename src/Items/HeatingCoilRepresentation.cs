@@ -1,6 +1,5 @@
 using DevInterface;
 using UnityEngine;
-using UnityEngine.Scripting.APIUpdating;
 using static RWCustom.Custom;
 
 namespace ShroudedAssembly.Items;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Debug (to Console), Rect, MonoBehaviour and MovedFromAttribute
+// Stand-in for UnityEngine: Debug (to Console), Rect and MonoBehaviour
 using System;
 
 namespace UnityEngine
@@ -24,13 +24,4 @@ namespace UnityEngine
     }
 
     public class MonoBehaviour { }
-}
-
-namespace UnityEngine.Scripting.APIUpdating
-{
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface | AttributeTargets.Delegate)]
-    public sealed class MovedFromAttribute : Attribute
-    {
-        public MovedFromAttribute(string sourceNamespace) { }
-    }
 }
