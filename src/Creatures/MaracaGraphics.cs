@@ -13,12 +13,12 @@ namespace ShroudedAssembly.Creatures
             // end so the shared random stream is left as it was.
             Random.State rndInst = Random.state;
             Random.InitState(this.bug.abstractPhysicalObject.ID.RandomSeed);
-            tailEnd = new GenericBodyPart(this, 5f, 0.5f, 0.99f, ((PhysicalObject)bug).bodyChunks[1]);
+            tailEnd = new GenericBodyPart(this, 5f, 0.5f, 0.99f, bug.bodyChunks[1]);
             legLength = 86.66667f;
             legsThickness = Mathf.Lerp(0.7f, 1.1f, Random.value) * 1.3333334f;
             bodyThickness = Mathf.Lerp(2.5f, 3f, Random.value) + 1.8f;
             // The row count is 20 plus 16 to 19, so there are 36 to 39 scale rows.
-            scales = new Vector2[0x14 + Random.Range(0x10, 0x14)][,];
+            scales = new Vector2[20 + Random.Range(16, 20)][,];
             scaleStuckPositions = new Vector2[scales.Length];
             scaleSpecs = new Vector2[scales.Length, 2];
             int offsetCount = 0;
@@ -28,16 +28,16 @@ namespace ShroudedAssembly.Creatures
                 scaleSpecs[i, 1] = Custom.RNV();
                 // Rows near the front get longer chains. With 36 rows, row 0 has 1 + 36/13 = 3
                 // segments, plus 0 or 1. The last row has 1, or 2.
-                Vector2[,] l = scales[i] = new Vector2[1 + (scales.Length - i) / 13 + Random.Range(0, 2), 4];
-                int ll = l.GetLength(0);
-                totalScales += ll;
-                for (int j = 0; j < ll; j++)
+                Vector2[,] row = scales[i] = new Vector2[1 + (scales.Length - i) / 13 + Random.Range(0, 2), 4];
+                int segmentCount = row.GetLength(0);
+                totalScales += segmentCount;
+                for (int j = 0; j < segmentCount; j++)
                 {
                     // Slot [j,3].x holds a running index that is unique across all rows. Drawing
                     // and palette code turn it into a sprite pair at FirstScaleSprite + index*2.
-                    l[j, 3].x = (offsetCount++);
+                    row[j, 3].x = (offsetCount++);
                 }
-                scaleStuckPositions[i] = new Vector2(Mathf.Lerp(-0.5f, 0.5f, Random.value), Mathf.Lerp(Random.value, Mathf.InverseLerp(0f, (float)(scales.Length - 1), (float)i), 0.5f));
+                scaleStuckPositions[i] = new Vector2(Mathf.Lerp(-0.5f, 0.5f, Random.value), Mathf.Lerp(Random.value, Mathf.InverseLerp(0f, scales.Length - 1, i), 0.5f));
             }
             Random.state = rndInst;
         }
@@ -55,20 +55,20 @@ namespace ShroudedAssembly.Creatures
         public override void InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
         {
             base.InitiateSprites(sLeaser, rCam);
-            Vector2[,] l = scales[scales.Length - 1];
+            Vector2[,] lastRow = scales[scales.Length - 1];
             // The last segment of the last row carries the highest running index. Index + 1
             // segments, times two sprites each, gives the array length past FirstScaleSprite.
-            Array.Resize(ref sLeaser.sprites, this.FirstScaleSprite + ((int)l[l.GetLength(0) - 1, 3].x) * 2 + 2);
+            Array.Resize(ref sLeaser.sprites, this.FirstScaleSprite + ((int)lastRow[lastRow.GetLength(0) - 1, 3].x) * 2 + 2);
             FSprite[] spriteArray = sLeaser.sprites;
             for (int i = this.FirstScaleSprite; i < spriteArray.Length; i++)
             {
-                FSprite spriteItem = spriteArray[i];
-                if (spriteItem != null)
+                FSprite oldSprite = spriteArray[i];
+                if (oldSprite != null)
                 {
-                    spriteItem.isVisible = false;
+                    oldSprite.isVisible = false;
                     // Sprites the base may already have put at these indexes are hidden and
                     // detached before they are replaced, so none stay orphaned in a container.
-                    spriteItem.RemoveFromContainer();
+                    oldSprite.RemoveFromContainer();
                 }
                 // Each segment uses a shape sprite and a gradient sprite, chosen by whether the
                 // absolute sprite index is even or odd.
@@ -89,62 +89,62 @@ namespace ShroudedAssembly.Creatures
             {
                 return;
             }
-            Vector2 m = Vector2.Lerp(this.bug.mainBodyChunk.lastPos, this.bug.mainBodyChunk.pos, timeStacker);
-            float b = Mathf.Lerp(this.lastMandiblesCharge, this.mandiblesCharge, timeStacker);
-            Vector2 n = Vector2.Lerp(((PhysicalObject)bug).bodyChunks[1].lastPos, ((PhysicalObject)bug).bodyChunks[1].pos, timeStacker) + Custom.RNV() * Random.value * 3.5f * b;
-            Vector2 d = Custom.DirVec(n, m);
-            Vector2 p = Custom.PerpendicularVector(d);
-            float e = Mathf.Lerp(this.lastFlip, this.flip, timeStacker);
-            for (int qq = 0; qq < 2; qq++)
+            Vector2 bodyPos = Vector2.Lerp(this.bug.mainBodyChunk.lastPos, this.bug.mainBodyChunk.pos, timeStacker);
+            float charge = Mathf.Lerp(this.lastMandiblesCharge, this.mandiblesCharge, timeStacker);
+            Vector2 rearPos = Vector2.Lerp(bug.bodyChunks[1].lastPos, bug.bodyChunks[1].pos, timeStacker) + Custom.RNV() * Random.value * 3.5f * charge;
+            Vector2 dir = Custom.DirVec(rearPos, bodyPos);
+            Vector2 perpendicular = Custom.PerpendicularVector(dir);
+            float flipAmount = Mathf.Lerp(this.lastFlip, this.flip, timeStacker);
+            for (int side = 0; side < 2; side++)
             {
                 // At flip 0 the two mandibles sit at +1 and -1. As |flip| grows, both move toward
                 // the flip value.
-                float num3 = Mathf.Lerp((qq == 0) ? 1f : -1f, e, Mathf.Pow(Mathf.Abs(e), 2f));
-                Vector2 q = m + d * 4f + p * num3 * -3f;
-                Vector2 r = Vector2.Lerp(mandibles[qq].lastPos, mandibles[qq].pos, timeStacker) + Custom.RNV() * Random.value * 4f * b;
-                Vector2 s = Custom.InverseKinematic(q, r, 23f, 12f, num3);
-                FSprite spriteMan0 = sLeaser.sprites[this.MandibleSprite(qq, 0)];
-                spriteMan0.x = q.x - camPos.x;
-                spriteMan0.y = q.y - camPos.y;
-                spriteMan0.anchorY = 0f;
-                spriteMan0.rotation = Custom.AimFromOneVectorToAnother(q, s);
-                spriteMan0.scaleY = Vector2.Distance(q, s) / spriteMan0.element.sourcePixelSize.y;
-                spriteMan0.scaleX = -Mathf.Sign(num3);
-                Vector2 vector5 = Custom.PerpendicularVector(s, r);
-                float width = 4.6f * Mathf.Sign(num3) * Mathf.Lerp(0.5f, 1f, Mathf.Abs(num3)) * 2f;
-                CustomFSprite customFSprite = sLeaser.sprites[this.MandibleSprite(qq, 1)] as CustomFSprite;
-                customFSprite.MoveVertice(0, r + vector5 * width - camPos);
-                customFSprite.MoveVertice(1, r - vector5 * width - camPos);
-                width = Mathf.Lerp(width, 2.5f * Mathf.Sign(num3), 0.5f);
-                customFSprite.MoveVertice(2, s - vector5 * width - camPos);
-                customFSprite.MoveVertice(3, s + vector5 * width - camPos);
+                float mandibleFlip = Mathf.Lerp((side == 0) ? 1f : -1f, flipAmount, Mathf.Pow(Mathf.Abs(flipAmount), 2f));
+                Vector2 mandibleRoot = bodyPos + dir * 4f + perpendicular * mandibleFlip * -3f;
+                Vector2 mandibleTip = Vector2.Lerp(mandibles[side].lastPos, mandibles[side].pos, timeStacker) + Custom.RNV() * Random.value * 4f * charge;
+                Vector2 mandibleJoint = Custom.InverseKinematic(mandibleRoot, mandibleTip, 23f, 12f, mandibleFlip);
+                FSprite mandibleSprite = sLeaser.sprites[this.MandibleSprite(side, 0)];
+                mandibleSprite.x = mandibleRoot.x - camPos.x;
+                mandibleSprite.y = mandibleRoot.y - camPos.y;
+                mandibleSprite.anchorY = 0f;
+                mandibleSprite.rotation = Custom.AimFromOneVectorToAnother(mandibleRoot, mandibleJoint);
+                mandibleSprite.scaleY = Vector2.Distance(mandibleRoot, mandibleJoint) / mandibleSprite.element.sourcePixelSize.y;
+                mandibleSprite.scaleX = -Mathf.Sign(mandibleFlip);
+                Vector2 tipPerpendicular = Custom.PerpendicularVector(mandibleJoint, mandibleTip);
+                float width = 4.6f * Mathf.Sign(mandibleFlip) * Mathf.Lerp(0.5f, 1f, Mathf.Abs(mandibleFlip)) * 2f;
+                CustomFSprite customFSprite = sLeaser.sprites[this.MandibleSprite(side, 1)] as CustomFSprite;
+                customFSprite.MoveVertice(0, mandibleTip + tipPerpendicular * width - camPos);
+                customFSprite.MoveVertice(1, mandibleTip - tipPerpendicular * width - camPos);
+                width = Mathf.Lerp(width, 2.5f * Mathf.Sign(mandibleFlip), 0.5f);
+                customFSprite.MoveVertice(2, mandibleJoint - tipPerpendicular * width - camPos);
+                customFSprite.MoveVertice(3, mandibleJoint + tipPerpendicular * width - camPos);
                 customFSprite.verticeColors[2] = (customFSprite.verticeColors[3] = blackColor);
-                customFSprite.verticeColors[0] = (customFSprite.verticeColors[1] = Color.Lerp(yellowCol, blackColor, 0.4f * (1f - b) + 0.4f * darkness));
+                customFSprite.verticeColors[0] = (customFSprite.verticeColors[1] = Color.Lerp(yellowCol, blackColor, 0.4f * (1f - charge) + 0.4f * darkness));
             }
             Vector2[][,] scales = this.scales;
             for (int k = 0; k < scales.Length; k++)
             {
-                Vector2[,] ll = scales[k];
+                Vector2[,] row = scales[k];
                 // Each row is rooted partway between the tail end and the rear chunk, based on its
                 // stuck y. Each later segment starts where the previous one ended.
-                Vector2 dd = Vector2.Lerp(Vector2.Lerp(tailEnd.lastPos, tailEnd.pos, timeStacker), n, scaleStuckPositions[k].y);
-                for (int i = 0, res = ll.GetLength(0); i < res; i++)
+                Vector2 segmentStart = Vector2.Lerp(Vector2.Lerp(tailEnd.lastPos, tailEnd.pos, timeStacker), rearPos, scaleStuckPositions[k].y);
+                for (int i = 0, segmentCount = row.GetLength(0); i < segmentCount; i++)
                 {
-                    Vector2 ee = Vector2.Lerp(ll[i, 1], ll[i, 0], timeStacker);
-                    float f = Mathf.InverseLerp(0f, (float)(res - 1), (float)i);
-                    int num = this.FirstScaleSprite + (int)ll[i, 3].x * 2;
-                    FSprite spriteA = sLeaser.sprites[num];
-                    FSprite spriteB = sLeaser.sprites[num + 1];
-                    spriteA.x = (spriteB.x = dd.x - camPos.x);
-                    spriteA.y = (spriteB.y = dd.y - camPos.y);
-                    spriteA.rotation = (spriteB.rotation = Custom.AimFromOneVectorToAnother(dd, ee));
+                    Vector2 segmentEnd = Vector2.Lerp(row[i, 1], row[i, 0], timeStacker);
+                    float t = Mathf.InverseLerp(0f, segmentCount - 1, i);
+                    int spriteIndex = this.FirstScaleSprite + (int)row[i, 3].x * 2;
+                    FSprite spriteA = sLeaser.sprites[spriteIndex];
+                    FSprite spriteB = sLeaser.sprites[spriteIndex + 1];
+                    spriteA.x = (spriteB.x = segmentStart.x - camPos.x);
+                    spriteA.y = (spriteB.y = segmentStart.y - camPos.y);
+                    spriteA.rotation = (spriteB.rotation = Custom.AimFromOneVectorToAnother(segmentStart, segmentEnd));
                     // The extra 0.67 makes consecutive segments overlap, so no gaps show at the
                     // joints.
-                    spriteA.scaleY = (spriteB.scaleY = Vector2.Distance(ee, dd) / spriteA.element.sourcePixelSize.y + 0.67f);
+                    spriteA.scaleY = (spriteB.scaleY = Vector2.Distance(segmentEnd, segmentStart) / spriteA.element.sourcePixelSize.y + 0.67f);
                     // Width shrinks from 1.5 at the first segment to 1 at the last, scaled by the
                     // row's size spec.
-                    spriteA.scaleX = (spriteB.scaleX = Mathf.Lerp(1.5f, 1f, f) * Mathf.Lerp(0.5f, 1f, scaleSpecs[k, 0].x * 0.9f));
-                    dd = ee;
+                    spriteA.scaleX = (spriteB.scaleX = Mathf.Lerp(1.5f, 1f, t) * Mathf.Lerp(0.5f, 1f, scaleSpecs[k, 0].x * 0.9f));
+                    segmentStart = segmentEnd;
                 }
             }
             return;
@@ -154,18 +154,18 @@ namespace ShroudedAssembly.Creatures
         {
             base.ApplyPalette(sLeaser, rCam, palette);
             Vector2[][,] scales = this.scales;
-            for (int n = 0; n < scales.Length; n++)
+            for (int k = 0; k < scales.Length; k++)
             {
-                Vector2[,] l = scales[n];
-                for (int i = 0, ll = l.GetLength(0); i < ll; i++)
+                Vector2[,] row = scales[k];
+                for (int i = 0, segmentCount = row.GetLength(0); i < segmentCount; i++)
                 {
-                    // The gradient factor can exceed 1. For example, with ll=4 and i=3 it is (1 +
-                    // 0.6) / 1.5 * 1.2 = 1.28. Color.Lerp clamps it, so later segments saturate at
+                    // The gradient factor can exceed 1. For example, with segmentCount=4 and i=3 it
+                    // is (1 + 0.6) / 1.5 * 1.2 = 1.28. Color.Lerp clamps it, so later segments saturate at
                     // full yellow.
-                    float num5 = (Mathf.InverseLerp(0f, (float)(ll - 1), (float)i) + Mathf.InverseLerp(0f, 5f, (float)i)) / 1.5f * 1.2f;
-                    int num= this.FirstScaleSprite + (int)l[i, 3].x * 2;
-                    sLeaser.sprites[num].color = blackColor;
-                    sLeaser.sprites[num + 1].color = Color.Lerp(blackColor, yellowCol, num5 * Mathf.Lerp(0.5f, 1f, scaleSpecs[n, 0].x) * (1f - darkness));
+                    float gradient = (Mathf.InverseLerp(0f, segmentCount - 1, i) + Mathf.InverseLerp(0f, 5f, i)) / 1.5f * 1.2f;
+                    int spriteIndex = this.FirstScaleSprite + (int)row[i, 3].x * 2;
+                    sLeaser.sprites[spriteIndex].color = blackColor;
+                    sLeaser.sprites[spriteIndex + 1].color = Color.Lerp(blackColor, yellowCol, gradient * Mathf.Lerp(0.5f, 1f, scaleSpecs[k, 0].x) * (1f - darkness));
                 }
 
             }
