@@ -157,23 +157,23 @@ public sealed partial class RealizedRockFruit : Weapon
 		Vector2 pos = firstChunk.pos;
 		room.AddObject(new ShockWave(pos, 160f, 0.07f, 9, false));
 		room.PlaySound(Creatures.NewSoundID.Gecko_Blast, firstChunk, false, 1f, 1f);
-		foreach (var list in room.physicalObjects)
+		foreach (var layer in room.physicalObjects)
 		{
-			for (var i = 0; i < list.Count; i++)
+			for (var i = 0; i < layer.Count; i++)
 			{
-				if (list[i] is not Creature creature)
+				if (layer[i] is not Creature creature)
 				{
 					continue;
 				}
-				foreach (var item in creature.bodyChunks)
+				foreach (var chunk in creature.bodyChunks)
 				{
 					// Reach grows with submersion; with both chunks fully underwater it is 5.5
 					// times the base, so 330 plus radii instead of 60.
-					float num = 1f + (item.submersion * firstChunk.submersion * 4.5f);
-					if (item.pos.DistLess(pos, 60f * num + item.rad + firstChunk.rad) && room.VisualContact(item.pos, pos))
+					float reachFactor = 1f + (chunk.submersion * firstChunk.submersion * 4.5f);
+					if (chunk.pos.DistLess(pos, 60f * reachFactor + chunk.rad + firstChunk.rad) && room.VisualContact(chunk.pos, pos))
 					{
 						creature.Stun(60);
-						creature.Violence(firstChunk, Custom.DirVec(firstChunk.lastPos, pos) * 20f, item, null, Creature.DamageType.Blunt, 0.2f, 1f);
+						creature.Violence(firstChunk, Custom.DirVec(firstChunk.lastPos, pos) * 20f, chunk, null, Creature.DamageType.Blunt, 0.2f, 1f);
 						// Only the first chunk in reach counts, so a creature is stunned and hit
 						// at most once per burst.
 						break;
@@ -212,26 +212,26 @@ public sealed partial class RealizedRockFruit : Weapon
 
 	public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
 	{
-		Vector2 num = Vector2.Lerp(firstChunk.lastPos, firstChunk.pos, timeStacker);
+		Vector2 drawPos = Vector2.Lerp(firstChunk.lastPos, firstChunk.pos, timeStacker);
 		if (vibrate > 0)
 		{
-			num += Custom.DegToVec(UnityEngine.Random.value * 360f) * 2f * UnityEngine.Random.value;
+			drawPos += Custom.DegToVec(UnityEngine.Random.value * 360f) * 2f * UnityEngine.Random.value;
 		}
-		var item = sLeaser.sprites[1];
-		var item2 = sLeaser.sprites[0];
+		var bodySprite = sLeaser.sprites[1];
+		var gradientSprite = sLeaser.sprites[0];
 		var triangleMesh = (TriangleMesh)sLeaser.sprites[2];
-		item.x = (item2.x = num.x - camPos.x);
-		item.y = (item2.y = num.y - camPos.y);
-		Vector3 v = Vector3.Slerp(lastRotation, rotation, timeStacker);
-		item.rotation = (item2.rotation = Custom.AimFromOneVectorToAnother(Vector2.zero, v));
+		bodySprite.x = (gradientSprite.x = drawPos.x - camPos.x);
+		bodySprite.y = (gradientSprite.y = drawPos.y - camPos.y);
+		Vector3 rotationVector = Vector3.Slerp(lastRotation, rotation, timeStacker);
+		bodySprite.rotation = (gradientSprite.rotation = Custom.AimFromOneVectorToAnother(Vector2.zero, rotationVector));
 		if (mode == Mode.Thrown)
 		{
 			triangleMesh.isVisible = true;
-			Vector2 vector = Vector2.Lerp(tailPos, firstChunk.lastPos, timeStacker);
-			Vector2 vector2 = Custom.PerpendicularVector((num - vector).normalized);
-			triangleMesh.MoveVertice(0, num + vector2 * 3f - camPos);
-			triangleMesh.MoveVertice(1, num - vector2 * 3f - camPos);
-			triangleMesh.MoveVertice(2, vector - camPos);
+			Vector2 tailDrawPos = Vector2.Lerp(tailPos, firstChunk.lastPos, timeStacker);
+			Vector2 perpendicular = Custom.PerpendicularVector((drawPos - tailDrawPos).normalized);
+			triangleMesh.MoveVertice(0, drawPos + perpendicular * 3f - camPos);
+			triangleMesh.MoveVertice(1, drawPos - perpendicular * 3f - camPos);
+			triangleMesh.MoveVertice(2, tailDrawPos - camPos);
 		}
 		else
 		{
@@ -241,12 +241,12 @@ public sealed partial class RealizedRockFruit : Weapon
 		// While blinking, both sprites flash on about half the frames.
 		if (blink > 0 && UnityEngine.Random.value < 0.5f)
 		{
-			item2.color = (item.color = blinkColor);
+			gradientSprite.color = (bodySprite.color = blinkColor);
 		}
 		else
 		{
-			item.color = rCam.currentPalette.blackColor;
-			item2.color = color;
+			bodySprite.color = rCam.currentPalette.blackColor;
+			gradientSprite.color = color;
 		}
 		// A lizard's grab overrides the earlier position and places the fruit between its jaws,
 		// spread as the jaw opens.
@@ -256,35 +256,35 @@ public sealed partial class RealizedRockFruit : Weapon
 			var lizardGraphics = lizard?.graphicsModule as LizardGraphics;
 			if (lizardGraphics is not null)
 			{
-				var num2 = Mathf.Lerp(lizardGraphics.lastHeadDepthRotation, lizardGraphics.headDepthRotation, timeStacker);
-				var num3 = Mathf.Lerp(lizard!.lastJawOpen, lizard.JawOpen, timeStacker);
+				var headDepth = Mathf.Lerp(lizardGraphics.lastHeadDepthRotation, lizardGraphics.headDepthRotation, timeStacker);
+				var jawOpen = Mathf.Lerp(lizard!.lastJawOpen, lizard.JawOpen, timeStacker);
 				if (lizard.JawReadyForBite && lizard.Consious)
 				{
-					num3 += UnityEngine.Random.value * 0.2f;
+					jawOpen += UnityEngine.Random.value * 0.2f;
 				}
-				num3 = Mathf.Lerp(num3, Mathf.Lerp(lizardGraphics.lastVoiceVisualization, lizardGraphics.voiceVisualization, timeStacker) + 0.2f, Mathf.Lerp(lizardGraphics.lastVoiceVisualizationIntensity, lizardGraphics.voiceVisualizationIntensity, timeStacker) * 0.8f);
+				jawOpen = Mathf.Lerp(jawOpen, Mathf.Lerp(lizardGraphics.lastVoiceVisualization, lizardGraphics.voiceVisualization, timeStacker) + 0.2f, Mathf.Lerp(lizardGraphics.lastVoiceVisualizationIntensity, lizardGraphics.voiceVisualizationIntensity, timeStacker) * 0.8f);
 				// The jaw-open factor is clamped to 0 through 1 after adding bite jitter and
 				// voice, so the offset stays bounded.
-				num3 = Mathf.Clamp(num3, 0f, 1f);
-				var vector3 = Vector2.Lerp(Vector2.Lerp(lizardGraphics.head.lastPos, lizardGraphics.head.pos, timeStacker), Vector2.Lerp(lizardGraphics.drawPositions[0, 1], lizardGraphics.drawPositions[0, 0], timeStacker), 0.2f);
+				jawOpen = Mathf.Clamp(jawOpen, 0f, 1f);
+				var mouthPos = Vector2.Lerp(Vector2.Lerp(lizardGraphics.head.lastPos, lizardGraphics.head.pos, timeStacker), Vector2.Lerp(lizardGraphics.drawPositions[0, 1], lizardGraphics.drawPositions[0, 0], timeStacker), 0.2f);
 				if (lizard.Consious)
 				{
 					if (lizardGraphics.lizard.bubble > 0)
 					{
-						vector3 += Custom.DegToVec(UnityEngine.Random.value * 360f) * 2f * lizardGraphics.BubbleIntensity;
+						mouthPos += Custom.DegToVec(UnityEngine.Random.value * 360f) * 2f * lizardGraphics.BubbleIntensity;
 					}
 					if (lizardGraphics.whiteFlicker > 0)
 					{
-						vector3 += Custom.DegToVec(UnityEngine.Random.value * 360f) * UnityEngine.Random.value * 2f;
+						mouthPos += Custom.DegToVec(UnityEngine.Random.value * 360f) * UnityEngine.Random.value * 2f;
 					}
 					if (lizard.animation == Lizard.Animation.PreySpotted || lizard.animation == Lizard.Animation.PreyReSpotted || lizard.animation == Lizard.Animation.ThreatSpotted || lizard.animation == Lizard.Animation.ThreatReSpotted)
 					{
-						vector3 += Custom.DegToVec(UnityEngine.Random.value * 360f) * UnityEngine.Random.value * (1f + 2f * Mathf.Lerp(lizardGraphics.lastVoiceVisualization, lizardGraphics.voiceVisualization, timeStacker));
+						mouthPos += Custom.DegToVec(UnityEngine.Random.value * 360f) * UnityEngine.Random.value * (1f + 2f * Mathf.Lerp(lizardGraphics.lastVoiceVisualization, lizardGraphics.voiceVisualization, timeStacker));
 					}
 				}
-				var vector4 = Custom.PerpendicularVector(Vector2.Lerp(lizardGraphics.drawPositions[0, 1], lizardGraphics.drawPositions[0, 0], timeStacker) - Vector2.Lerp(lizardGraphics.head.lastPos, lizardGraphics.head.pos, timeStacker)).normalized;
-				item2.x = (item.x = vector3.x + vector4.x * num3 * num2 * lizard.lizardParams.jawOpenMoveJawsApart * (1f - lizard.lizardParams.jawOpenLowerJawFac) - camPos.x);
-				item2.y = (item.y = vector3.y + vector4.y * num3 * num2 * lizard.lizardParams.jawOpenMoveJawsApart * (1f - lizard.lizardParams.jawOpenLowerJawFac) - camPos.y);
+				var jawPerpendicular = Custom.PerpendicularVector(Vector2.Lerp(lizardGraphics.drawPositions[0, 1], lizardGraphics.drawPositions[0, 0], timeStacker) - Vector2.Lerp(lizardGraphics.head.lastPos, lizardGraphics.head.pos, timeStacker)).normalized;
+				gradientSprite.x = (bodySprite.x = mouthPos.x + jawPerpendicular.x * jawOpen * headDepth * lizard.lizardParams.jawOpenMoveJawsApart * (1f - lizard.lizardParams.jawOpenLowerJawFac) - camPos.x);
+				gradientSprite.y = (bodySprite.y = mouthPos.y + jawPerpendicular.y * jawOpen * headDepth * lizard.lizardParams.jawOpenMoveJawsApart * (1f - lizard.lizardParams.jawOpenLowerJawFac) - camPos.y);
 			}
 		}
 		// Sprites are released only once the fruit is deleted or the camera has left its room.
@@ -316,37 +316,37 @@ public sealed partial class RealizedRockFruit : Weapon
 
 		void IDrawable.DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
 		{
-			Vector2 vector = _stuckPos;
-			float num = 1.5f;
+			Vector2 lastSegmentPos = _stuckPos;
+			float lastWidth = 1.5f;
 			for (int i = 0; i < _segs.Length; i++)
 			{
 				// The rope's thickness runs along t from 0 at the stem to 1 at the fruit; this
 				// needs at least two segments, or the division is by zero.
-				float num2 = (float)i / ((float)_segs.Length - 1f);
-				float num3 = Custom.LerpMap(num2, 0f, 0.5f, 1f, 0f) + Mathf.Lerp(1f, 0.5f, Mathf.Sin(Mathf.Pow(num2, 3.5f) * 3.141593f));
-				Vector2 vector2 = Vector2.Lerp(_segs[i][1], _segs[i][0], timeStacker);
+				float t = i / (_segs.Length - 1f);
+				float width = Custom.LerpMap(t, 0f, 0.5f, 1f, 0f) + Mathf.Lerp(1f, 0.5f, Mathf.Sin(Mathf.Pow(t, 3.5f) * 3.141593f));
+				Vector2 segmentPos = Vector2.Lerp(_segs[i][1], _segs[i][0], timeStacker);
 				if (i == _segs.Length - 1 && _fruit is not null)
 				{
-					vector2 = Vector2.Lerp(_fruit.firstChunk.lastPos, _fruit.firstChunk.pos, timeStacker);
+					segmentPos = Vector2.Lerp(_fruit.firstChunk.lastPos, _fruit.firstChunk.pos, timeStacker);
 				}
-				Vector2 normalized = (vector - vector2).normalized;
-				Vector2 vector3 = Custom.PerpendicularVector(normalized);
+				Vector2 dir = (lastSegmentPos - segmentPos).normalized;
+				Vector2 perpendicular = Custom.PerpendicularVector(dir);
 				if (i < _segs.Length - 1)
 				{
 					// Sway is applied in full when a segment sits within _connRad of the previous
 					// one and fades to nothing at five times that distance.
-					vector2 += ((normalized * _displacements[i].y) + (vector3 * _displacements[i].x)) * Custom.LerpMap(Vector2.Distance(vector, vector2), _connRad, _connRad * 5f, 4f, 0f);
+					segmentPos += ((dir * _displacements[i].y) + (perpendicular * _displacements[i].x)) * Custom.LerpMap(Vector2.Distance(lastSegmentPos, segmentPos), _connRad, _connRad * 5f, 4f, 0f);
 				}
 				// Snaps to pixel centres, so 12.7 becomes 12.5, keeping the thin mesh from
 				// shimmering.
-				vector2 = new Vector2(Mathf.Floor(vector2.x) + 0.5f, Mathf.Floor(vector2.y) + 0.5f);
+				segmentPos = new Vector2(Mathf.Floor(segmentPos.x) + 0.5f, Mathf.Floor(segmentPos.y) + 0.5f);
 				var triangleMesh = (TriangleMesh)sLeaser.sprites[0];
-				triangleMesh.MoveVertice(i * 4, vector - vector3 * num - camPos);
-				triangleMesh.MoveVertice(i * 4 + 1, vector + vector3 * num - camPos);
-				triangleMesh.MoveVertice(i * 4 + 2, vector2 - vector3 * num3 - camPos);
-				triangleMesh.MoveVertice(i * 4 + 3, vector2 + vector3 * num3 - camPos);
-				vector = vector2;
-				num = num3;
+				triangleMesh.MoveVertice(i * 4, lastSegmentPos - perpendicular * lastWidth - camPos);
+				triangleMesh.MoveVertice(i * 4 + 1, lastSegmentPos + perpendicular * lastWidth - camPos);
+				triangleMesh.MoveVertice(i * 4 + 2, segmentPos - perpendicular * width - camPos);
+				triangleMesh.MoveVertice(i * 4 + 3, segmentPos + perpendicular * width - camPos);
+				lastSegmentPos = segmentPos;
+				lastWidth = width;
 			}
 			if (slatedForDeletetion || rCam.room != room)
 			{
@@ -373,53 +373,53 @@ public sealed partial class RealizedRockFruit : Weapon
 		private void ConnectSegments(bool dir)
 		{
 			int i = (dir ? 0 : (_segs.Length - 1));
-			bool flag = false;
-			while (!flag)
+			bool done = false;
+			while (!done)
 			{
-				var array = _segs[i];
+				var segment = _segs[i];
 				if (i == 0)
 				{
-					if (!array[0].DistLess(_stuckPos, _connRad))
+					if (!segment[0].DistLess(_stuckPos, _connRad))
 					{
 						// The first segment is pulled fully onto the anchor, because the stuck
 						// point never moves.
-						var vector = Custom.DirVec(array[0], _stuckPos) * (Vector2.Distance(array[0], _stuckPos) - _connRad);
-						array[0] += vector;
-						array[2] += vector;
+						var pull = Custom.DirVec(segment[0], _stuckPos) * (Vector2.Distance(segment[0], _stuckPos) - _connRad);
+						segment[0] += pull;
+						segment[2] += pull;
 					}
 				}
 				else
 				{
-					if (!array[0].DistLess(_segs[i - 1][0], _connRad))
+					if (!segment[0].DistLess(_segs[i - 1][0], _connRad))
 					{
-						var vector = Custom.DirVec(array[0], _segs[i - 1][0]) * (Vector2.Distance(array[0], _segs[i - 1][0]) - _connRad);
+						var pull = Custom.DirVec(segment[0], _segs[i - 1][0]) * (Vector2.Distance(segment[0], _segs[i - 1][0]) - _connRad);
 						// The stretch between inner segments is shared evenly between the two
 						// ends; fields 0 and 2 move together so the correction does not add
 						// velocity.
-						array[0] += vector * 0.5f;
-						array[2] += vector * 0.5f;
-						_segs[i - 1][0] -= vector * 0.5f;
-						_segs[i - 1][2] -= vector * 0.5f;
+						segment[0] += pull * 0.5f;
+						segment[2] += pull * 0.5f;
+						_segs[i - 1][0] -= pull * 0.5f;
+						_segs[i - 1][2] -= pull * 0.5f;
 					}
-					if (i == _segs.Length - 1 && _fruit is not null && !array[0].DistLess(_fruit.firstChunk.pos, _connRad))
+					if (i == _segs.Length - 1 && _fruit is not null && !segment[0].DistLess(_fruit.firstChunk.pos, _connRad))
 					{
-						var vector = Custom.DirVec(array[0], _fruit.firstChunk.pos) * (Vector2.Distance(array[0], _fruit.firstChunk.pos) - _connRad);
+						var pull = Custom.DirVec(segment[0], _fruit.firstChunk.pos) * (Vector2.Distance(segment[0], _fruit.firstChunk.pos) - _connRad);
 						// The last segment takes three quarters of the pull and the fruit takes a
 						// quarter as velocity, so the rope drags the fruit instead of teleporting
 						// it.
-						array[0] += vector * 0.75f;
-						array[2] += vector * 0.75f;
-						_fruit.firstChunk.vel -= vector * 0.25f;
+						segment[0] += pull * 0.75f;
+						segment[2] += pull * 0.75f;
+						_fruit.firstChunk.vel -= pull * 0.25f;
 					}
 				}
 				i += (dir ? 1 : (-1));
 				if (dir && i >= _segs.Length)
 				{
-					flag = true;
+					done = true;
 				}
 				else if (!dir && i < 0)
 				{
-					flag = true;
+					done = true;
 				}
 			}
 		}
