@@ -240,12 +240,12 @@ internal static class HookManager
         // the game's parser instead of throwing.
         try
         {
-            string[] array = Regex.Split(objString, "<oA>");
-            AbstractPhysicalObject.AbstractObjectType type = new(array[1], false);
+            string[] fields = Regex.Split(objString, "<oA>");
+            AbstractPhysicalObject.AbstractObjectType type = new(fields[1], false);
             if (type == AbstractObjectType.BigGoldenPearl)
             {
-                var ret = new DataPearl.AbstractDataPearl(world, type, null, WorldCoordinate.FromString(array[2]), EntityID.FromString(array[0]), int.Parse(array[3], NumberStyles.Any, CultureInfo.InvariantCulture), int.Parse(array[4], NumberStyles.Any, CultureInfo.InvariantCulture), null, DataPearlType.BigGoldenPearl);
-                ret.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(array, 6);
+                var ret = new DataPearl.AbstractDataPearl(world, type, null, WorldCoordinate.FromString(fields[2]), EntityID.FromString(fields[0]), int.Parse(fields[3], NumberStyles.Any, CultureInfo.InvariantCulture), int.Parse(fields[4], NumberStyles.Any, CultureInfo.InvariantCulture), null, DataPearlType.BigGoldenPearl);
+                ret.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(fields, 6);
                 return ret;
             }
         }
@@ -278,8 +278,8 @@ internal static class HookManager
         {
             if (self.SlugCatClass == MoreSlugcats.MoreSlugcatsEnums.SlugcatStatsName.Sofanthiel && !self.isNPC)
             {
-                var testName = self.abstractCreature.Room.name;
-                if (testName.StartsWith("FO_"))
+                var roomName = self.abstractCreature.Room.name;
+                if (roomName.StartsWith("FO_"))
                 {
                     // Creates the overlay on the first tick in the area; after that the existing
                     // one is reused and only updated.
@@ -287,22 +287,22 @@ internal static class HookManager
                     invHUD._player = self;
                     invHUD.Update();
 
-                    var gameBase = self.abstractCreature.world?.game?.cameras[0]?.hud;
-                    if (gameBase is not null)
+                    var gameHud = self.abstractCreature.world?.game?.cameras[0]?.hud;
+                    if (gameHud is not null)
                     {
-                        var foodMeter = gameBase.foodMeter;
+                        var foodMeter = gameHud.foodMeter;
                         if (foodMeter is not null)
                         {
                             foodMeter.lastFade = foodMeter.fade = 0;
                         }
 
-                        var karmaMeter = gameBase.karmaMeter;
+                        var karmaMeter = gameHud.karmaMeter;
                         if (karmaMeter is not null)
                         {
                             karmaMeter.lastFade = karmaMeter.fade = 0;
                         }
 
-                        var rainMeter = gameBase.rainMeter;
+                        var rainMeter = gameHud.rainMeter;
                         if (rainMeter is not null)
                         {
                             rainMeter.lastFade = rainMeter.fade = 0;
@@ -403,13 +403,13 @@ internal static class HookManager
             {
                 if (parent.stuckObjects?.Count == 0 && abstractRoom.IsFogGulch())
                 {
-                    AbstractConsumable rock;
+                    AbstractConsumable heldItem;
                     if (Random.value < 0.6f)
-                    { rock = new(world, AbstractObjectType.RockFruit, null, parent.pos, world.game.GetNewID(), -1, -1, null); }
-                    else { rock = new(world, AbstractObjectType.PureCrystal, null, parent.pos, world.game.GetNewID(), -1, -1, null); }
+                    { heldItem = new(world, AbstractObjectType.RockFruit, null, parent.pos, world.game.GetNewID(), -1, -1, null); }
+                    else { heldItem = new(world, AbstractObjectType.PureCrystal, null, parent.pos, world.game.GetNewID(), -1, -1, null); }
                     // Creating the CreatureGripStick attaches the grip to both objects through its
-                    // constructor, so the local is never read afterwards.
-                    var gstick = new AbstractPhysicalObject.CreatureGripStick(parent, rock, 0, true);
+                    // constructor, so nothing needs to keep it.
+                    new AbstractPhysicalObject.CreatureGripStick(parent, heldItem, 0, true);
                 }
             }
         }
@@ -631,14 +631,14 @@ internal static class HookManager
     {
         // Editor-only rooms have no game, so no objects are spawned there.
         if (self.game is null) return; // Editor
-        var list = new List<PlacedObject>();
+        var spawnRects = new List<PlacedObject>();
         for (int i = 0; i < self.roomSettings.placedObjects.Count; i++)
         {
             var placedObject = self.roomSettings.placedObjects[i];
             if (!placedObject.active) continue;
             else if (placedObject.type == PlacedObjectType.RandomizedShelterSpawnLocation)
             {
-                list.Add(placedObject);
+                spawnRects.Add(placedObject);
             }
             else if (placedObject.type == PlacedObjectType.UpstreamWater)
             {
@@ -685,37 +685,37 @@ internal static class HookManager
             }
         }
         orig(self);
-        if (list.Count != 0 && self.shelterDoor is not null)
+        if (spawnRects.Count != 0 && self.shelterDoor is not null)
         {
-            var list2 = new List<IntVector2>();
-            for (int j = 0; j < list.Count; j++)
+            var spawnTiles = new List<IntVector2>();
+            for (int j = 0; j < spawnRects.Count; j++)
             {
-                PlacedObject placedObject2 = list[j];
+                PlacedObject spawnRect = spawnRects[j];
                 // handlePos is an offset in tiles that may be negative. The loops cover the rect
                 // from pos in the direction of its sign, both ends included, so a handle of (2,
                 // -1) covers 3 by 2 tiles.
-                IntVector2 intVector = self.GetTilePosition((placedObject2.data as PlacedObject.GridRectObjectData).handlePos);
-                IntVector2 tilePosition = self.GetTilePosition(placedObject2.pos);
-                for (int k = 0; k <= Math.Abs(intVector.x); k++)
+                IntVector2 handle = self.GetTilePosition((spawnRect.data as PlacedObject.GridRectObjectData).handlePos);
+                IntVector2 rectOrigin = self.GetTilePosition(spawnRect.pos);
+                for (int k = 0; k <= Math.Abs(handle.x); k++)
                 {
-                    for (int l = 0; l <= Math.Abs(intVector.y); l++)
+                    for (int l = 0; l <= Math.Abs(handle.y); l++)
                     {
-                        IntVector2 intVector2 = tilePosition + new IntVector2(k * Math.Sign(intVector.x), l * Math.Sign(intVector.y));
+                        IntVector2 tile = rectOrigin + new IntVector2(k * Math.Sign(handle.x), l * Math.Sign(handle.y));
                         // A tile is a spawn spot only if it is open and the tile beneath it is
                         // solid, so the player stands on a floor.
-                        if (self.GetTile(intVector2.x, intVector2.y - 1).Solid && !self.GetTile(intVector2).Solid)
+                        if (self.GetTile(tile.x, tile.y - 1).Solid && !self.GetTile(tile).Solid)
                         {
-                            list2.Add(intVector2);
+                            spawnTiles.Add(tile);
                         }
                     }
                 }
             }
             // If no rect contains a valid floor tile, the shelter keeps its default spawn
             // position.
-            if (list2.Count > 0)
+            if (spawnTiles.Count > 0)
             {
-                int index = Random.Range(0, list2.Count);
-                self.shelterDoor.playerSpawnPos = list2[index];
+                int index = Random.Range(0, spawnTiles.Count);
+                self.shelterDoor.playerSpawnPos = spawnTiles[index];
             }
         }
     }
