@@ -274,13 +274,13 @@ c.Emit(OpCodes.Stloc, localVar);
             return;
         }
         var chunks = self.bodyChunks;
-        var neck = self.mainBodyChunk;
+        var head = self.mainBodyChunk;
         bool slap = false;
-        foreach (var otherChunks in obj.bodyChunks)
+        foreach (var otherChunk in obj.bodyChunks)
         {
             // Reach is measured from a point biteInFront ahead of the head along the body
             // direction, widened by the target's radius plus biteRadBonus.
-            if (Custom.DistLess(neck.pos + Custom.DirVec(chunks[1].pos, neck.pos) * self.lizardParams.biteInFront, otherChunks.pos, otherChunks.rad + self.lizardParams.biteRadBonus))
+            if (Custom.DistLess(head.pos + Custom.DirVec(chunks[1].pos, head.pos) * self.lizardParams.biteInFront, otherChunk.pos, otherChunk.rad + self.lizardParams.biteRadBonus))
             {
                 var tongue = self.tongue;
                 // An extended tongue blocks the bite; it is pulled back unless stuck in terrain,
@@ -296,7 +296,7 @@ c.Emit(OpCodes.Stloc, localVar);
                 else
                 {
                     slap = true;
-                    self.Bite(otherChunks);
+                    self.Bite(otherChunk);
                     break;
                 }
             }
@@ -319,8 +319,8 @@ c.Emit(OpCodes.Stloc, localVar);
         {
             // No bite yet: the head is pulled toward the item at three times homing speed and the
             // rear two chunks pushed back, so the body stays roughly balanced.
-            var homing = Custom.DirVec(neck.pos, obj.firstChunk.pos) * self.lizardParams.biteHomingSpeed;
-            neck.vel += homing * 3f;
+            var homing = Custom.DirVec(head.pos, obj.firstChunk.pos) * self.lizardParams.biteHomingSpeed;
+            head.vel += homing * 3f;
             chunks[1].vel -= homing;
             chunks[2].vel -= homing;
         }
@@ -335,13 +335,13 @@ c.Emit(OpCodes.Stloc, localVar);
         if (c.TryGotoNext(
             i => i.MatchCall(typeof(UnityEngine.Random).GetMethod("get_value")),
             i => i.MatchLdcR4(0.025f),
-            i => i.MatchBgeUn(out label)) && label is ILLabel label2)
+            i => i.MatchBgeUn(out label)) && label is ILLabel skipDrop)
         {
             c.Emit(OpCodes.Ldarg_0);
             // Reads grasps[0].grabbed with no null check, so this relies on CarryObject only
             // reaching here while something is held.
             c.EmitDelegate((Lizard self) => (self.Template.type == CreatureTemplateType.Gecko && self.grasps[0].grabbed is ShroudedAssembly.Items.RealizedRockFruit));
-            c.Emit(OpCodes.Brtrue, label2);
+            c.Emit(OpCodes.Brtrue, skipDrop);
         }
         else
         {
@@ -476,57 +476,57 @@ c.Emit(OpCodes.Stloc, localVar);
         UnityEngine.Random.InitState(self.lizard.abstractPhysicalObject.ID.RandomSeed);
         // Each AddCosmetic returns the next free sprite index; the last one's result is dropped
         // because nothing follows it.
-        int num = self.startOfExtraSprites + self.extraSprites;
+        int spriteIndex = self.startOfExtraSprites + self.extraSprites;
         var type = self.lizard.Template.type;
         if (type == CreatureTemplateType.Gecko)
         {
-            num = self.AddCosmetic(num, new LizardCosmetics.TailFin(self, num));
-            num = self.AddCosmetic(num, new LizardCosmetics.TailGeckoScales(self, num));
+            spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.TailFin(self, spriteIndex));
+            spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.TailGeckoScales(self, spriteIndex));
             // Value > p happens with chance 1 - p, so wing scales appear in about 10% of geckos
             // and bump hawks in about 80%.
             if (UnityEngine.Random.value > 0.9f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.WingScales(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.WingScales(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.7f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.TailTuft(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.TailTuft(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.2f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.BumpHawk(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.BumpHawk(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.7f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.BodyScales(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.BodyScales(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.5f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.SpineSpikes(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.SpineSpikes(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.3f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.LongHeadScales(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.LongHeadScales(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.7f)
             {
-                self.AddCosmetic(num, new LizardCosmetics.ShortBodyScales(self, num));
+                self.AddCosmetic(spriteIndex, new LizardCosmetics.ShortBodyScales(self, spriteIndex));
             }
         }
         else if (type == CreatureTemplateType.BabyCroaker)
         {
-            num = self.AddCosmetic(num, new LizardCosmetics.AxolotlGills(self, num)); // gills always =D
+            spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.AxolotlGills(self, spriteIndex)); // gills always =D
             if (UnityEngine.Random.value > 0.9f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.BumpHawk(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.BumpHawk(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.9f)
             {
-                num = self.AddCosmetic(num, new LizardCosmetics.LongShoulderScales(self, num));
+                spriteIndex = self.AddCosmetic(spriteIndex, new LizardCosmetics.LongShoulderScales(self, spriteIndex));
             }
             if (UnityEngine.Random.value > 0.8f)
             {
-                self.AddCosmetic(num, new LizardCosmetics.ShortBodyScales(self, num));
+                self.AddCosmetic(spriteIndex, new LizardCosmetics.ShortBodyScales(self, spriteIndex));
             }
         }
 
@@ -566,13 +566,13 @@ c.Emit(OpCodes.Stloc, localVar);
     {
         // Every breed is built by the original first; custom types then discard that result and
         // rebuild from a base breed.
-        CreatureTemplate orig2 = orig(type, lizardAncestor, pinkTemplate, blueTemplate, greenTemplate);
+        CreatureTemplate template = orig(type, lizardAncestor, pinkTemplate, blueTemplate, greenTemplate);
         if (type == CreatureTemplateType.Gecko)
         {
             // Gecko starts as a White lizard template and its params are overwritten, so any White
             // value not set below carries over.
-            var geckoAncestor = orig2 = orig(CreatureTemplate.Type.WhiteLizard, lizardAncestor, pinkTemplate, blueTemplate, greenTemplate);
-            LizardBreedParams p = (LizardBreedParams)geckoAncestor.breedParameters;
+            var geckoTemplate = template = orig(CreatureTemplate.Type.WhiteLizard, lizardAncestor, pinkTemplate, blueTemplate, greenTemplate);
+            LizardBreedParams p = (LizardBreedParams)geckoTemplate.breedParameters;
 
             p.template = type;
             p.standardColor = new Color(r: 0.251f, g: 0f, b: 1f);
@@ -589,7 +589,7 @@ c.Emit(OpCodes.Stloc, localVar);
             terrainSpeeds[1] = new LizardBreedParams.SpeedMultiplier(1f, 1f, 1f, 1f);
             terrainSpeeds[2] = new LizardBreedParams.SpeedMultiplier(1.2f, 1f, 0.8f, 1f);
             terrainSpeeds[3] = new LizardBreedParams.SpeedMultiplier(0.5f, 1f, 0.75f, 1f);
-            geckoAncestor.waterPathingResistance = 3f;
+            geckoTemplate.waterPathingResistance = 3f;
             p.baseSpeed = 4.1f;
             p.wiggleSpeed = 0.5f;
             p.wiggleDelay = 15;
@@ -600,19 +600,19 @@ c.Emit(OpCodes.Stloc, localVar);
             p.limbQuickness = 0.5f;
             p.limbGripDelay = 1;
 
-            geckoAncestor.type = CreatureTemplateType.Gecko;
-            geckoAncestor.name = "Gecko";
-            geckoAncestor.doPreBakedPathing = false;
-            geckoAncestor.requireAImap = true;
+            geckoTemplate.type = CreatureTemplateType.Gecko;
+            geckoTemplate.name = "Gecko";
+            geckoTemplate.doPreBakedPathing = false;
+            geckoTemplate.requireAImap = true;
             // Pathing is borrowed from the ancestor breed because these types do no pre-baked
             // pathing of their own.
-            geckoAncestor.preBakedPathingAncestor = StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.WhiteLizard);
+            geckoTemplate.preBakedPathingAncestor = StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.WhiteLizard);
         }
         else if (type == CreatureTemplateType.BabyCroaker)
         {
             // Baby croaker derives from the Blue lizard template.
-            var babyAncestor = orig2 = orig(CreatureTemplate.Type.BlueLizard, lizardAncestor, pinkTemplate, blueTemplate, greenTemplate);
-            LizardBreedParams p = (LizardBreedParams)babyAncestor.breedParameters;
+            var babyCroakerTemplate = template = orig(CreatureTemplate.Type.BlueLizard, lizardAncestor, pinkTemplate, blueTemplate, greenTemplate);
+            LizardBreedParams p = (LizardBreedParams)babyCroakerTemplate.breedParameters;
             p.template = type;
             p.standardColor = new Color(r: 0.863f, g: 0.824f, b: 0.725f);
             p.biteChance = 0.2f;
@@ -624,7 +624,7 @@ c.Emit(OpCodes.Stloc, localVar);
             p.bodySizeFac = 0.5f;
             p.baseSpeed = 3.6f;
             // Zero danger on both template and params keeps the player-danger rating consistent.
-            babyAncestor.dangerousToPlayer = p.danger = 0f;
+            babyCroakerTemplate.dangerousToPlayer = p.danger = 0f;
             p.loungeDistance = 50f;
             p.limbSize = 0.5f;
             p.stepLength = 0.2f;
@@ -637,15 +637,15 @@ c.Emit(OpCodes.Stloc, localVar);
             p.tongueChance = 0.8f;
             // This later value overrides the tamingDifficulty of 1 set above.
             p.tamingDifficulty = 0.5f;
-            babyAncestor.meatPoints = 3;
-            babyAncestor.type = CreatureTemplateType.BabyCroaker;
-            babyAncestor.name = "BabyCroaker";
-            babyAncestor.doPreBakedPathing = false;
-            babyAncestor.requireAImap = true;
-            babyAncestor.preBakedPathingAncestor = StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.BlueLizard);
+            babyCroakerTemplate.meatPoints = 3;
+            babyCroakerTemplate.type = CreatureTemplateType.BabyCroaker;
+            babyCroakerTemplate.name = "BabyCroaker";
+            babyCroakerTemplate.doPreBakedPathing = false;
+            babyCroakerTemplate.requireAImap = true;
+            babyCroakerTemplate.preBakedPathingAncestor = StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.BlueLizard);
         }
 
-        return orig2;
+        return template;
     }
 
     static void On_BumpHawk_DrawSprites(On.LizardCosmetics.BumpHawk.orig_DrawSprites orig, LizardCosmetics.BumpHawk self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
