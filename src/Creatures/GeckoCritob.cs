@@ -42,16 +42,13 @@ internal sealed class GeckoCritob : Critob
     {
         // Built on the generic lizard template; the nulls leave the breed-specific parameters
         // unset here.
-        CreatureTemplate template = LizardBreeds.BreedTemplate(
+        return LizardBreeds.BreedTemplate(
             Type,
             StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.LizardTemplate),
             null,
             null,
             null
-
         );
-
-        return template;
     }
     public override void EstablishRelationships()
     {

@@ -101,7 +101,6 @@ public sealed class MaracaDart : PhysicalObject, IDrawable
 			rotation = setRotation.Value;
 			setRotation = null;
 		}
-		if (stuckInWall is null) stuckInWall = null;
 		
 		if (fc.ContactPoint.y < 0 && mode == Weapon.Mode.Free)
 			fc.vel.x *= 0.8f;
@@ -126,9 +125,9 @@ public sealed class MaracaDart : PhysicalObject, IDrawable
 					rayPos = new(rayTrace.Value.left, rayTrace.Value.bottom);
 				}
 				
-				Vector2 trajEnd2 = trajEnd;
+				Vector2 chunkTraceEnd = trajEnd;
 				SharedPhysics.CollisionResult result = SharedPhysics.TraceProjectileAgainstBodyChunks(
-					null, room, trajStart, ref trajEnd2, 1f, 1, thrownBy, false
+					null, room, trajStart, ref chunkTraceEnd, 1f, 1, thrownBy, false
 				);
 				
 				if (rayTrace != null)
@@ -336,10 +335,10 @@ public sealed class MaracaDart : PhysicalObject, IDrawable
 	{
 		// Colours are copied from the thrower only when its graphics are MaracaGraphics; otherwise
 		// they stay default.
-		if ((spider as PhysicalObject)?.graphicsModule is MaracaGraphics mg)
+		if (spider?.graphicsModule is MaracaGraphics graphics)
 		{
-			effectColor = mg.yellowCol;
-			blackColor = mg.blackColor;
+			effectColor = graphics.yellowCol;
+			blackColor = graphics.blackColor;
 		}
 		firstChunk.HardSetPosition(pos);
 		firstChunk.vel = dir * 40f;

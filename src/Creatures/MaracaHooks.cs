@@ -266,10 +266,10 @@ static class MaracaHooks
         // its radius widened to 32.
         if (self.owner is MaracaGraphics m4RGraphics && m4RGraphics.bug is MaracaSpider m4R && connectionRad == 12f)
         {
-            var p = m4R.bodyChunks[0].pos;
-            var p2 = m4R.bodyChunks[1].pos;
-            Vector2 loc = p2 + Custom.DirVec(p, p2) * 30f;
-            orig(self, loc + Custom.PerpendicularVector(p, p2) * m4RGraphics.flip * 10f, 32f, push, elasticMovement, hostVel, adaptVel, exaggerateVel);
+            var frontPos = m4R.bodyChunks[0].pos;
+            var rearPos = m4R.bodyChunks[1].pos;
+            Vector2 behindRear = rearPos + Custom.DirVec(frontPos, rearPos) * 30f;
+            orig(self, behindRear + Custom.PerpendicularVector(frontPos, rearPos) * m4RGraphics.flip * 10f, 32f, push, elasticMovement, hostVel, adaptVel, exaggerateVel);
             return;
         }
         orig(self, pnt, connectionRad, push, elasticMovement, hostVel, adaptVel, exaggerateVel);
@@ -481,7 +481,7 @@ static class MaracaHooks
     {
         ILCursor c = new(il);
 
-        int loc2 = 0, loc3 = 0; // iterators
+        int layerLoc = 0, objectLoc = 0; // iterators
         ILLabel? label = null;
         // Matches the physicalObjects[j][k] == sourceObject test. Its branch target skips the
         // object, so branching there for a MaracaSpider hit by a MaracaDart's explosion spares
@@ -492,15 +492,15 @@ static class MaracaHooks
             x => x.MatchLdarg(0),
             x => x.MatchLdfld<UpdatableAndDeletable>(nameof(UpdatableAndDeletable.room)),
             x => x.MatchLdfld<Room>(nameof(Room.physicalObjects)),
-            x => x.MatchLdloc(out loc2),
+            x => x.MatchLdloc(out layerLoc),
             x => x.MatchLdelemRef(),
-            x => x.MatchLdloc(out loc3),
+            x => x.MatchLdloc(out objectLoc),
             x => x.MatchCallOrCallvirt(out _), // op_Equality
             x => x.MatchBeq(out label)) && label is not null)
         {
             c.Emit(OpCodes.Ldarg_0)
-             .Emit(OpCodes.Ldloc, il.Body.Variables[loc2])
-             .Emit(OpCodes.Ldloc, il.Body.Variables[loc3])
+             .Emit(OpCodes.Ldloc, il.Body.Variables[layerLoc])
+             .Emit(OpCodes.Ldloc, il.Body.Variables[objectLoc])
              .EmitDelegate<Func<Explosion, int, int, bool>>((self, j, k) =>
             {
                 return self.sourceObject is MaracaDart && self.room.physicalObjects[j][k] is MaracaSpider;

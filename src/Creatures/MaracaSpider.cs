@@ -30,12 +30,12 @@ public sealed class MaracaSpider : BigSpider
         // random draws elsewhere.
         Random.state = state;
 
-        var num = 1.2f;
-        var array = new BodyChunk[2];
-        array[0] = new BodyChunk(this, 0, default, 3f, num);
+        var mass = 1.2f;
+        var chunks = new BodyChunk[2];
+        chunks[0] = new BodyChunk(this, 0, default, 3f, mass);
         // Rear chunk mass is 1.2 × 1.3333334 = 1.6.
-        array[1] = new BodyChunk(this, 1, default, 10f, num * 1.3333334f);
-        bodyChunks = array;
+        chunks[1] = new BodyChunk(this, 1, default, 10f, mass * 1.3333334f);
+        bodyChunks = chunks;
 
         bodyChunkConnections = new[]
         {
@@ -140,9 +140,9 @@ public sealed class MaracaSpider : BigSpider
         // Stuns only when the base grab succeeded.
         if (grab)
         {
-            if (obj is Creature and not BigSpider)
+            if (obj is Creature creature and not BigSpider)
             {
-                ((Creature)obj).Stun(50);
+                creature.Stun(50);
             }
         }
 
