@@ -231,7 +231,7 @@ public sealed class ConsumableFisobRegistry : Registry
     {
         // Registered consumables skip the Fisobs sandbox hook and go straight to the game's spawn
         // logic.
-        if (_fisobs.TryGetValue(p.data.itemType, out var __))
+        if (_fisobs.TryGetValue(p.data.itemType, out _))
         {
             orig(self, p);
             return;

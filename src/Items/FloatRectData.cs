@@ -26,13 +26,13 @@ internal sealed class FloatRectData : PlacedObject.Data
 
     public override void FromString(string s)
     {
-        string[] array = Regex.Split(s, "~");
+        string[] fields = Regex.Split(s, "~");
         // Invariant culture keeps the decimal point the same across locales. A failed parse sets
         // the value to 0.
-        float.TryParse(array[0], NumberStyles.Any, CultureInfo.InvariantCulture, out _handlePos.x);
-        float.TryParse(array[1], NumberStyles.Any, CultureInfo.InvariantCulture, out _handlePos.y);
+        float.TryParse(fields[0], NumberStyles.Any, CultureInfo.InvariantCulture, out _handlePos.x);
+        float.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out _handlePos.y);
         // Fields from index 2 onward are kept so they survive being saved again.
-        unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(array, 2);
+        unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(fields, 2);
     }
 
     public override string ToString()

@@ -62,7 +62,7 @@ namespace ShroudedAssembly.Items
                 _effectSprite.y = Futile.screen.originY + Futile.screen.pixelHeight / 2;
                 // A player with no heat entry counts as zero heat, which gives a fully transparent
                 // tint.
-                float heatPercent = GetPlayerHeatEffect(out HeatEffectOnCreature hec) ? hec._heatPercent : 0;
+                float heatPercent = GetPlayerHeatEffect(out HeatEffectOnCreature heatEffect) ? heatEffect._heatPercent : 0;
                 _effectSprite.color = s_gradient.Evaluate(heatPercent);
                 int playersCount = _player?.room?.game?.AlivePlayers?.Count ?? 0;
                 if (playersCount > 0)

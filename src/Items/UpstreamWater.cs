@@ -39,12 +39,12 @@ public sealed class UpstreamWater : UpdatableAndDeletable
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
 		get
 		{
-			var num = Rect;
+			var rect = Rect;
 			// Converts tile units to pixels at 20 per tile.
-			var left = num.left * 20f;
-			var bottom = num.bottom * 20f;
-			var right = num.right * 20f;
-			var top = num.top * 20f;
+			var left = rect.left * 20f;
+			var bottom = rect.bottom * 20f;
+			var right = rect.right * 20f;
+			var top = rect.top * 20f;
 			return new FloatRect(left, bottom, right, top);
 		}
 	}
@@ -58,14 +58,13 @@ public sealed class UpstreamWater : UpdatableAndDeletable
 	public override void Update(bool eu)
 	{
 		base.Update(eu);
-		var worldRoom = room;
-		if (worldRoom is null || worldRoom.game is null)
+		if (room is null || room.game is null)
 		{
 			return;
 		}
 		// Bubbles are spawned every 10 ticks, with about half of the columns emitting one each
 		// time.
-		if (worldRoom.game.clock % 10 == 0)
+		if (room.game.clock % 10 == 0)
 		{
 			// The column count is the handle's tile x, not the width of the rect.
 			for (int i = 0; i < Offset.x; i++)
@@ -73,11 +72,11 @@ public sealed class UpstreamWater : UpdatableAndDeletable
 				if (UnityEngine.Random.value >= 0.5f)
 				{
 					var bubble = new Bubble(new Vector2(FloatRect.left + (UnityEngine.Random.value + i - 0.5f) * 20f, FloatRect.bottom), new Vector2(0f, Force / 20f), false, false);
-					worldRoom.AddObject(bubble);
+					room.AddObject(bubble);
 				}
 			}
 		}
-		foreach (var physicalObjectList in worldRoom.physicalObjects)
+		foreach (var physicalObjectList in room.physicalObjects)
 		{
 			for (var j = 0; j < physicalObjectList.Count; j++)
 			{

@@ -16,14 +16,14 @@ internal sealed class UpstreamWaterData : PlacedObject.GridRectObjectData
 	{
 		// Fields are handle x, handle y, force, panel x and panel y; anything beyond index 4 is
 		// kept so it round-trips unchanged.
-		var array = Regex.Split(s, "~");
+		var fields = Regex.Split(s, "~");
 		// A failed parse leaves 0 in its place, and a string with fewer than five fields throws.
-		float.TryParse(array[0], NumberStyles.Any, CultureInfo.InvariantCulture, out handlePos.x);
-		float.TryParse(array[1], NumberStyles.Any, CultureInfo.InvariantCulture, out handlePos.y);
-		float.TryParse(array[2], NumberStyles.Any, CultureInfo.InvariantCulture, out _force);
-		float.TryParse(array[3], NumberStyles.Any, CultureInfo.InvariantCulture, out _panelPos.x);
-		float.TryParse(array[4], NumberStyles.Any, CultureInfo.InvariantCulture, out _panelPos.y);
-		unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(array, 5);
+		float.TryParse(fields[0], NumberStyles.Any, CultureInfo.InvariantCulture, out handlePos.x);
+		float.TryParse(fields[1], NumberStyles.Any, CultureInfo.InvariantCulture, out handlePos.y);
+		float.TryParse(fields[2], NumberStyles.Any, CultureInfo.InvariantCulture, out _force);
+		float.TryParse(fields[3], NumberStyles.Any, CultureInfo.InvariantCulture, out _panelPos.x);
+		float.TryParse(fields[4], NumberStyles.Any, CultureInfo.InvariantCulture, out _panelPos.y);
+		unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(fields, 5);
 	}
 
 	public override string ToString()
