@@ -129,8 +129,8 @@ public class PlacedObjectTests
         Assert.Equal(0.5f, power[0], 3);
         Assert.Equal(1f, power[20], 3);
         Assert.Equal(0f, power[60], 3);
-        Assert.Equal(0.1f, coils[0]._chv);
-        Assert.Equal((1f, 0.05f), (coils[1]._power, coils[1]._chv));
+        Assert.Equal(0.1f, coils[0]._alphaStep);
+        Assert.Equal((1f, 0.05f), (coils[1]._power, coils[1]._alphaStep));
     }
 
     [Fact]

@@ -61,11 +61,11 @@ public sealed class HeatArea : UpdatableAndDeletable, IDrawable
             // 0.5.
             if (c._power > 0.5f ^ c.Inverted)
             {
-                _power = Mathf.Min(_power + c._chv, 1f);
+                _power = Mathf.Min(_power + c._alphaStep, 1f);
             }
             else
             {
-                _power = Mathf.Max(_power - c._chv, 0f);
+                _power = Mathf.Max(_power - c._alphaStep, 0f);
             }
         }
         else

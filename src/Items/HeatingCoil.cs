@@ -36,7 +36,7 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
     /// <summary>
     /// Alpha step per draw frame. A HeatingCoilController overwrites it according to its wave type.
     /// </summary>
-    internal float _chv = 0.05f;
+    internal float _alphaStep = 0.05f;
     private const float K_FADE_TO_VOLUME_MULTIPLIER = 1.0f / 30f;
 
 
@@ -94,18 +94,17 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
             shader = rCam.game.rainWorld.Shaders["FlareBomb"]
         };
 
-        TriangleMesh triangleMesh = coilTriangles;
         var edgeFraction = 0.4f;
         // Vertices come in left/right pairs at v = 0, 0.4, 0.6 and 1, matching the four rows
         // placed in DrawSprites.
-        triangleMesh.UVvertices[0] = default;
-        triangleMesh.UVvertices[1] = new Vector2(1f, 0f);
-        triangleMesh.UVvertices[2] = new Vector2(0f, edgeFraction);
-        triangleMesh.UVvertices[3] = new Vector2(1f, edgeFraction);
-        triangleMesh.UVvertices[4] = new Vector2(0f, 1f - edgeFraction);
-        triangleMesh.UVvertices[5] = new Vector2(1f, 1f - edgeFraction);
-        triangleMesh.UVvertices[6] = new Vector2(0f, 1f);
-        triangleMesh.UVvertices[7] = Vector2.one;
+        coilTriangles.UVvertices[0] = default;
+        coilTriangles.UVvertices[1] = new Vector2(1f, 0f);
+        coilTriangles.UVvertices[2] = new Vector2(0f, edgeFraction);
+        coilTriangles.UVvertices[3] = new Vector2(1f, edgeFraction);
+        coilTriangles.UVvertices[4] = new Vector2(0f, 1f - edgeFraction);
+        coilTriangles.UVvertices[5] = new Vector2(1f, 1f - edgeFraction);
+        coilTriangles.UVvertices[6] = new Vector2(0f, 1f);
+        coilTriangles.UVvertices[7] = Vector2.one;
 
         sLeaser.sprites = [coilTriangles, new FSprite("Futile_White")
         {
@@ -118,20 +117,20 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
     public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
     {
         TriangleMesh coilTriangles = (TriangleMesh)sLeaser.sprites[0];
-        FSprite fSprite = sLeaser.sprites[1];
+        FSprite distortionSprite = sLeaser.sprites[1];
         // Inverted coils use 1 - power. The ±0.1 random term makes the colour flicker every frame.
         coilTriangles.color = Color.Lerp(new Color(1f, 0.7f, 0f), new Color(1f, 0.3f, 0.1f),
             (Inverted ? 1f - _power : _power) + Mathf.Lerp(-0.1f, 0.1f, Random.value));
         // On when power > 0.5, flipped by Inverted. Update uses the same test.
         if ((_power > 0.5f) ^ Inverted)
         {
-            coilTriangles.alpha = Mathf.Min(coilTriangles.alpha + _chv, 1f);
-            fSprite.alpha = Mathf.Min(fSprite.alpha + _chv, 1f);
+            coilTriangles.alpha = Mathf.Min(coilTriangles.alpha + _alphaStep, 1f);
+            distortionSprite.alpha = Mathf.Min(distortionSprite.alpha + _alphaStep, 1f);
         }
         else
         {
-            coilTriangles.alpha = Mathf.Max(coilTriangles.alpha - _chv, 0f);
-            fSprite.alpha = Mathf.Max(fSprite.alpha - _chv, 0f);
+            coilTriangles.alpha = Mathf.Max(coilTriangles.alpha - _alphaStep, 0f);
+            distortionSprite.alpha = Mathf.Max(distortionSprite.alpha - _alphaStep, 0f);
         }
 
         // With effective power p in 0..1, sideOffset runs -5..5 and endOffset -10..30. At p = 1
@@ -173,11 +172,11 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
             coilTriangles.MoveVertice(7, new Vector2(FRect.right + sideOffset, FRect.bottom - endOffset) - camPos);
         }
 
-        fSprite.x = FRect.Center.x - camPos.x;
-        fSprite.y = FRect.Center.y - camPos.y;
+        distortionSprite.x = FRect.Center.x - camPos.x;
+        distortionSprite.y = FRect.Center.y - camPos.y;
         // The distortion sprite overhangs the coil by 5 px on each side.
-        fSprite.width = Mathf.Abs(FRect.left - FRect.right) + 10f;
-        fSprite.height = Mathf.Abs(FRect.top - FRect.bottom) + 10f;
+        distortionSprite.width = Mathf.Abs(FRect.left - FRect.right) + 10f;
+        distortionSprite.height = Mathf.Abs(FRect.top - FRect.bottom) + 10f;
         // Sprites are removed once the coil is deleted or the camera shows another room.
         if (!slatedForDeletetion && room == rCam.room) return;
         sLeaser.CleanSpritesAndRemove();
@@ -198,10 +197,10 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
 
         bool currentlyOn = false;
         bool deadCreatureFound = false;
-        var arr = room.physicalObjects?.SelectMany(pl => pl).Where(obj => obj is Creature).ToArray();
-        for (var i = 0; i < arr?.Length; i++)
+        var creatures = room.physicalObjects?.SelectMany(pl => pl).Where(obj => obj is Creature).ToArray();
+        for (var i = 0; i < creatures?.Length; i++)
         {
-            var creature = arr[i] as Creature;
+            var creature = creatures[i] as Creature;
             var rect = FRect;
             // One tile (20 px) larger than the coil on every side.
             FloatRect grRect = new(rect.left - 20f, rect.bottom - 20f, rect.right + 20f, rect.top + 20f);
@@ -230,14 +229,13 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
                     for (var j = 0; j < creature.bodyChunks.Length; j++)
                     {
                         var chunk = creature.bodyChunks[j];
-                        var contactPoint = chunk.ContactPoint;
-                        var contactPoint2 = contactPoint.ToVector2();
+                        var contactDir = chunk.ContactPoint.ToVector2();
                         // A wide coil counts vertical contact (resting on or under it); a tall one
                         // counts horizontal contact. The probe point lies rad + 10 past the chunk
                         // along the contact direction.
-                        bool touchesCoil = (Rect.Width > Rect.Height && contactPoint2.y != 0f ||
-                                            Rect.Width <= Rect.Height && contactPoint2.x != 0f) &&
-                                           rect.Vector2Inside(chunk.pos + contactPoint2 * (chunk.rad + 10f));
+                        bool touchesCoil = (Rect.Width > Rect.Height && contactDir.y != 0f ||
+                                            Rect.Width <= Rect.Height && contactDir.x != 0f) &&
+                                           rect.Vector2Inside(chunk.pos + contactDir * (chunk.rad + 10f));
                         if (!touchesCoil && !grRect.Vector2Inside(chunk.pos)) continue;
 
                         if (creature is not Overseer)
@@ -272,16 +270,16 @@ public sealed class HeatingCoil : CosmeticSprite, INotifyWhenRoomIsReady
 
             // Runs whether or not the coil is on, so every coil cools every tracked creature each
             // update.
-            if (!s_heatEffects.TryGetValue(creature, out var heatEffectHUD)) continue;
-            heatEffectHUD.AddDecrementUpdate();
+            if (!s_heatEffects.TryGetValue(creature, out var heatEffect)) continue;
+            heatEffect.AddDecrementUpdate();
             // Reaching 1 kills the creature. Dropping below 0 discards the record so the next
             // contact starts fresh.
-            if (heatEffectHUD._heatPercent >= 1)
+            if (heatEffect._heatPercent >= 1)
             {
                 s_heatEffects.Remove(creature);
                 creature.Die();
             }
-            else if (heatEffectHUD._heatPercent < 0)
+            else if (heatEffect._heatPercent < 0)
             {
                 s_heatEffects.Remove(creature);
             }

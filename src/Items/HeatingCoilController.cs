@@ -62,25 +62,25 @@ public sealed class HeatingCoilController : UpdatableAndDeletable
         base.Update(eu);
         if (room is null || _pObj?.data is not { } data) return;
 
-        var convertibles =
+        var coilsInRange =
             room.updateList.Where(
                 u => u is HeatingCoil k && k._pObj is { } p && Custom.DistLess(p.pos, _pObj.pos, Radius)).ToArray();
 
-        if (convertibles.Length is 0) return;
+        if (coilsInRange.Length is 0) return;
 
         // The -1 sentinel makes the wave evaluate once per update, shared by all coils in range.
         _currentTick = -1f;
 
-        for (var i = 0; i < convertibles.Length; i++)
+        for (var i = 0; i < coilsInRange.Length; i++)
         {
-            if (convertibles[i] is not HeatingCoil HC) continue;
+            if (coilsInRange[i] is not HeatingCoil coil) continue;
 
             if (_currentTick == -1f) _currentTick = EvaluateCurrentTick(Wave);
 
-            HC._power = _currentTick;
+            coil._power = _currentTick;
             // Square snaps alpha fully on or off in one frame. The sinusoid default fades over 20
             // frames.
-            HC._chv = Wave switch
+            coil._alphaStep = Wave switch
             {
                 WaveType.Square => 1f,
                 WaveType.SmoothSquare => 0.1f,
@@ -103,7 +103,7 @@ public sealed class HeatingCoilController : UpdatableAndDeletable
             case WaveType.Square or WaveType.Sinusoid:
             {
                 // Period is 1600 / Frequency ticks, e.g. 40 gives 40 ticks. Square differs from
-                // Sinusoid only through the 0.5 on/off threshold and the faster _chv.
+                // Sinusoid only through the 0.5 on/off threshold and the faster _alphaStep.
                 var sinusoid = time / 40 * 2 * Mathf.PI * frequency;
                 currentTick = Mathf.InverseLerp(-1, 1, Mathf.Sin(sinusoid));
                 break;
