@@ -220,11 +220,11 @@ public sealed class ConsumableFisobRegistry : Registry
     }
 
     void On_SandboxRegistry_SpawnEntity(
-        // original method
-        Action<SandboxRegistry, On.SandboxGameSession.orig_SpawnEntity, SandboxGameSession, ArenaBehaviors.SandboxEditor.PlacedIconData> origHK,
-        SandboxRegistry selfR,
+        // the Fisobs registry's own SpawnEntity hook
+        Action<SandboxRegistry, On.SandboxGameSession.orig_SpawnEntity, SandboxGameSession, ArenaBehaviors.SandboxEditor.PlacedIconData> origRegistrySpawn,
+        SandboxRegistry registry,
 
-        // dummy On-method (origICreature)
+        // the game's SpawnEntity
         On.SandboxGameSession.orig_SpawnEntity orig,
         SandboxGameSession self,
         ArenaBehaviors.SandboxEditor.PlacedIconData p)
@@ -237,6 +237,6 @@ public sealed class ConsumableFisobRegistry : Registry
             return;
         }
     
-        origHK(selfR, orig, self, p);
+        origRegistrySpawn(registry, orig, self, p);
     }
 }

@@ -52,7 +52,7 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
         // stalk on its first tick when it still holds this value.
         _stalkLength = -1f;
 
-        var list = new System.Collections.Generic.List<PureCrystalStalk>();
+        var otherStalks = new System.Collections.Generic.List<PureCrystalStalk>();
         var updateList = room.updateList;
 
         for (var i = 0; i < updateList.Count; i++)
@@ -63,7 +63,7 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
             if (testCrystal._stalk == null || testCrystal._stalk == this)
                 continue;
 
-            list.Add(testCrystal._stalk);
+            otherStalks.Add(testCrystal._stalk);
         }
 
         var tilePosition = room.GetTilePosition(fruitPos);
@@ -84,7 +84,7 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
             // When other stalks exist in the room, it walks along the floor in both directions, up
             // to 20 tiles, looking for a stalk already rooted on the same tile so that both share
             // one root point.
-            if (list.Count > 0)
+            if (otherStalks.Count > 0)
             {
                 for (var px = -1; px < 2 && !anchored; px += 2)
                 {
@@ -95,7 +95,7 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
                             || room.GetTile(startX + px, y + 1).Solid)
                             continue;
 
-                        foreach (var stalk in list.Where(stalk =>
+                        foreach (var stalk in otherStalks.Where(stalk =>
                             room.GetTilePosition(stalk._stuckPos)
                             == new RWCustom.IntVector2(startX, y)))
                         {
@@ -543,7 +543,7 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
     {
         f *= _segs.Length - 1;
         var index = OnStalkIndex(f);
-        var index2 = RWCustom.Custom.IntClamp(index + 1, 0, _segs.Length - 1);
+        var nextIndex = RWCustom.Custom.IntClamp(index + 1, 0, _segs.Length - 1);
 
         return Vector2.Lerp(
             Vector2.Lerp(
@@ -551,10 +551,10 @@ public sealed class PureCrystalStalk : UpdatableAndDeletable, IDrawable
                 _segs[index][0],
                 timeStacker),
             Vector2.Lerp(
-                _segs[index2][1],
-                _segs[index2][0],
+                _segs[nextIndex][1],
+                _segs[nextIndex][0],
                 timeStacker),
-            Mathf.InverseLerp(index, index2, f));
+            Mathf.InverseLerp(index, nextIndex, f));
     }
 
     private int OnStalkIndex(float f)
