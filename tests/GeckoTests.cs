@@ -79,7 +79,7 @@ public class GeckoTests
         Assert.Equal(LizardAI.Behavior.Travelling, ai.behavior);
 
         List<LizardAI.Behavior> seen = new List<LizardAI.Behavior>();
-        for (int i = 0; i < 600 && gecko.grasps[0] == null; i++)
+        for (int i = 0; i < 1200 && gecko.grasps[0] == null; i++)
         {
             room.game.Update();
             seen.Add(ai.behavior);

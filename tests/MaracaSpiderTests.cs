@@ -17,6 +17,10 @@ public class MaracaSpiderTests
         return (room, spider, TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 20));
     }
 
+    static void Shift(Creature c) { foreach (BodyChunk b in c.bodyChunks) b.HardSetPosition(b.pos + new Vector2(40f, 0f)); }
+
+    static bool StuckIn(Creature c, MaracaDart d) => c.bodyChunks.Any(b => b.pos.DistLess(d.firstChunk.pos, b.rad));
+
     static Tracker.CreatureRepresentation Rep(BigSpider spider, Creature other) => spider.AI.tracker.RepresentationForCreature(other.abstractCreature, true);
 
     [Fact]
@@ -69,8 +73,6 @@ public class MaracaSpiderTests
         Lizard lizard = TestGame.Spawn<Lizard>(room, CreatureTemplate.Type.BlueLizard, 16);
         BigSpiderAI.SpiderSpitModule module = spider.AI.spitModule;
         void Tick() { room.game.Update(); Assert.InRange(module.ammo, 6, 8); }
-        void Shift(Creature c) { foreach (BodyChunk b in c.bodyChunks) b.HardSetPosition(b.pos + new Vector2(40f, 0f)); }
-        bool StuckIn(Creature c, MaracaDart d) => c.bodyChunks.Any(b => b.pos.DistLess(d.firstChunk.pos, b.rad));
         for (int i = 0; i < 100 && !room.updateList.OfType<MaracaDart>().Any(); i++) Tick();
         MaracaDart dart = room.updateList.OfType<MaracaDart>().First();
         Assert.Same(player.abstractCreature, module.spitAtCrit.representedCreature);
@@ -95,6 +97,18 @@ public class MaracaSpiderTests
         Assert.Same(dart, explosion.sourceObject);
         Assert.Same(spider, explosion.killTagHolder);
         Assert.True(lizard.stun > 0f);
+    }
+
+    [Fact]
+    public void DartShotAtACreatureFiveTilesAwaySticksInItNotInTheWallBehind()
+    {
+        (Room room, MaracaSpider spider, Lizard lizard) = SpiderAndPrey();
+        MaracaDart dart = TestGame.Spawn<MaracaDart>(room, AbstractObjectType.MaracaDart, 15);
+        dart.Shot(dart.firstChunk.pos, Custom.DirVec(dart.firstChunk.pos, lizard.mainBodyChunk.pos), spider);
+        for (int i = 0; i < 10 && dart.CollisionLayer != 2; i++) room.game.Update();
+        Shift(lizard);
+        room.game.Update();
+        Assert.True(StuckIn(lizard, dart));
     }
 
     [Fact]

@@ -72,7 +72,7 @@ public sealed class MaracaDart : PhysicalObject, IDrawable
 		}
 
 		if (mode == Weapon.Mode.Free && collisionLayer != 1)
-			ChangeCollisionLayer(1);
+			ChangeCollisionLayer(0);
 		else if (mode != Weapon.Mode.Free && collisionLayer != 2)
 			ChangeCollisionLayer(2);
 
